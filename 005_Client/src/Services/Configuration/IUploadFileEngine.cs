@@ -1,0 +1,12 @@
+using System.Threading.Tasks;
+
+namespace Client.Services.Configuration
+{
+    /// <summary>
+    /// Uploads a command file to the scale line by line.
+    /// </summary>
+    public interface IUploadFileEngine
+    {
+        Task<UploadFileResponse> UploadFileAsync(UploadFileRequest uploadFileRequest);
+    }
+}
