@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO.Ports;
-using Core.Handlers;
 using Core.Settings;
 
 namespace Core.Communications

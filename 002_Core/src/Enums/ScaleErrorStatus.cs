@@ -13,6 +13,8 @@ namespace Core.Enums
         [EnumDescription("Underload")] [EnumAbbreviation("U")] [EnumParseValue("U")] Underload,
         [EnumDescription("Overload")] [EnumAbbreviation("O")] [EnumParseValue("O")] Overload,
         [EnumDescription("Angle Condition")] [EnumAbbreviation("A")] [EnumParseValue("A")] AngleCondition,
-        [EnumDescription("Gyro Motion")] [EnumAbbreviation("S")] [EnumParseValue("S")] GyroMotion
+        [EnumDescription("Gyro Motion")] [EnumAbbreviation("S")] [EnumParseValue("S")] GyroMotion,
+        [EnumDescription("Initial Zero")] [EnumAbbreviation("Z")] [EnumParseValue("Z")] InitialZero,
+        [EnumDescription("Not Initialized")] [EnumAbbreviation("N")] [EnumParseValue("N")] NotInitialized
     }
 }

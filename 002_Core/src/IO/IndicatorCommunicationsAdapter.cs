@@ -165,7 +165,7 @@ namespace Core.IO
       private void CreateCommunications()
       {
          // Called only while the communication lock is held.
-         m_indicatorCommunications = m_communicationsFactory.GetCommunications();
+         m_indicatorCommunications = m_communicationsFactory.GetCommunications(null);
       }
 
       /// <summary>

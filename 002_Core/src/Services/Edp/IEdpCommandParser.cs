@@ -7,6 +7,6 @@ namespace Core.Services.Edp {
     /// </summary>
     public interface IEdpCommandParser {
 
-        (string errorMessage, IEdpCommandRequest edpCommandRequest) Parse(string userRequest);
+        (string UserMessage, IEdpCommandRequest CommandRequest) Parse(string userRequest);
     }
 }

@@ -8,6 +8,6 @@ namespace Core.Services.Edp {
     /// </summary>
     public interface IEdpCommandService:IDisposable {
 
-        Task<(string errorMessage, string processedMessage)> ProcessAsync(string userRequest);
+        Task<(string UserMessage, string UnprocessedResponse)> ProcessAsync(string userRequest);
     }
 }

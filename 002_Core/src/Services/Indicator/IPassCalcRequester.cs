@@ -7,7 +7,7 @@ namespace Core.Services.Indicator {
     /// </summary>
     public interface IPassCalcRequester {
 
-        Task<(string errorMessage, string passwordSeed)> GetSeedAsync();
+        Task<(string UserMessage, string Response)> GetSeedAsync();
 
         /// <summary>
         /// Returns an error message describing a failed set.

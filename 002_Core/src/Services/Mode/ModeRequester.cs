@@ -1,5 +1,6 @@
 using Core.IO;
 using Core.Model;
+using Core.Services.Indicator;
 using System;
 using System.Collections.Generic;
 using System.Linq;

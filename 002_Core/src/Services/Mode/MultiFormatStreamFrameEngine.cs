@@ -2,6 +2,7 @@ using Common;
 using Core.Common;
 using Core.Model;
 using Core.Parsers;
+using Core.Services.Indicator;
 using EVTADOR.Logging;
 using System;
 

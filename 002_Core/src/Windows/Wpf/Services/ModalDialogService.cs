@@ -1,7 +1,5 @@
 using System;
 using System.Windows;
-using Core.Windows.Wpf.Interfaces;
-using IModalWindow = Core.Wpf.Interfaces.IModalWindow;
 
 namespace Core.Windows.Wpf.Services
 {
