@@ -3,8 +3,9 @@ using System.Reflection;
 
 using log4net;
 
-using Microsoft.Practices.ServiceLocation;
-using Microsoft.Practices.Unity;
+using CommonServiceLocator;
+using Unity;
+using Unity.Lifetime;
 using Microsoft.Practices.Unity.InterceptionExtension;
 
 using Core.UnityContrib;

@@ -5,7 +5,7 @@ using GalaSoft.MvvmLight.Messaging;
 namespace iQube2FirmwareUpdate.Messages
 {
     /// <summary>
-    /// Content is true when connect, erase and program all succeeded; Exception holds the last
+    /// Content is true when connect, erase, program and verify all succeeded; Exception holds the last
     /// recorded error, or null.
     /// </summary>
     public class ProgrammingCompleteMessage : GenericMessage<bool>

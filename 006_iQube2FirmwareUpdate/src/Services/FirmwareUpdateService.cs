@@ -40,11 +40,9 @@ namespace iQube2FirmwareUpdate.Services
             // Short-circuits: a failed step skips the steps after it, and success stays false.
             if (Connect(portName, baudRate) &&
                 Erase() &&
-                Program(filename))
+                Program(filename) &&
+                Verify(filename))
             {
-                // A failed verify is recorded in the exception but does not change success, so the
-                // run can still report success.
-                Verify(filename);
                 success = true;
             }
 
@@ -181,7 +179,7 @@ namespace iQube2FirmwareUpdate.Services
             return 1;
         }
 
-        private void Verify(string filename)
+        private bool Verify(string filename)
         {
             try
             {
@@ -192,10 +190,13 @@ namespace iQube2FirmwareUpdate.Services
                     null);
 
                 PostStatusMessage("Verification Complete...");
+
+                return true;
             }
             catch (Exception ex)
             {
                 HandleException(ex);
+                return false;
             }
         }
 

@@ -16,7 +16,7 @@ namespace iQube2FirmwareUpdate.ViewModel
         /// <summary>
         /// Gets the Main service instance.
         /// </summary>
-        public IMainWindowViewModel Main => Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<IMainWindowViewModel>();
+        public IMainWindowViewModel Main => CommonServiceLocator.ServiceLocator.Current.GetInstance<IMainWindowViewModel>();
 
         #endregion Properties
 
