@@ -3,7 +3,7 @@ using EVTADOR.Common;
 
 namespace EVTADOR.Common
 {
-	public class AssemblyAdapter : IAssembly
+	public class AssemblyAdapter : IAssembly, global::Common.IAssembly
 	{
 		/// <summary>
 		/// Returns the product attribute of the entry assembly, or an empty string when there is no

@@ -7,7 +7,7 @@ namespace EVTADOR.Common
 	/// This adapter forwards to DateTime so that clock reads can be replaced with another
 	/// IDateTime.
 	/// </summary>
-	public class DateTimeAdapter : IDateTime
+	public class DateTimeAdapter : IDateTime, global::Common.IDateTime
 	{
 		public DateTime Now
 		{

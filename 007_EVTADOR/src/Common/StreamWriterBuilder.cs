@@ -2,7 +2,7 @@ using System.IO;
 
 namespace EVTADOR.Common
 {
-	public class StreamWriterBuilder : IStreamWriterBuilder
+	public class StreamWriterBuilder : IStreamWriterBuilder, global::Common.IStreamWriterBuilder
 	{
 		/// <summary>
 		/// Each writer comes back open, and the caller must dispose of it.
