@@ -8,19 +8,22 @@ namespace ScaleTest
     using Core.Files;
     using Core.IO;
     using Core.Model;
-    using Core.Model.Interfaces;
     using Core.Model.Settings;
     using Core.Parsers;
     using Core.Services;
     using Core.Services.Api;
     using Core.Services.Indicator;
+    using Core.Services.Mode;
     using Core.Support.Security;
     using Core.UnityContrib;
     using Core.Windows.Wpf.Services;
     using GalaSoft.MvvmLight.Messaging;
     using log4net;
-    using Microsoft.Practices.ServiceLocation;
-    using Microsoft.Practices.Unity;
+    using CommonServiceLocator;
+    using Unity;
+    using Unity.Injection;
+    using Unity.Lifetime;
+    using Unity.ServiceLocation;
     using Microsoft.Practices.Unity.InterceptionExtension;
     using ScaleTest.Services.Api;
     using System;
@@ -30,7 +33,8 @@ namespace ScaleTest
     using System.IO;
     using ScaleTest.ViewModel.Diagnostic;
     using ScaleTest.IO;
-    using Core.Exceptions;
+    using AssemblyAdapter = EVTADOR.Common.AssemblyAdapter;
+    using DateTimeAdapter = EVTADOR.Common.DateTimeAdapter;
     using TinyMessenger;
     /// <summary>
     /// Static composition root; Initialize builds the Unity container once, and later calls reuse
@@ -65,12 +69,13 @@ namespace ScaleTest
             return new UnityServiceLocator(m_container);
         }
 
-        private static void InitAutoMapper()
+        private static IMapper InitAutoMapper()
         {
-            Mapper.CreateMap<CommandRequest, ClientCommandRequest>();
+            var mapperConfiguration = new MapperConfiguration(cfg => cfg.CreateMap<CommandRequest, ClientCommandRequest>());
             // Throws at startup if any ClientSettingsData member has no mapping, so map changes
             // surface here rather than at the first Map call.
-            Mapper.AssertConfigurationIsValid();
+            mapperConfiguration.AssertConfigurationIsValid();
+            return mapperConfiguration.CreateMapper();
         }
 
         private static IUnityContainer InitializeContainer()
@@ -87,8 +92,8 @@ namespace ScaleTest
                 container.RegisterType<IActionRepeater, ActionRepeater>(new TransientLifetimeManager());
                 // Open generic registration: each closed IObservable<T> gets one shared instance
                 // for the container, while each IObserver<T> resolve builds a new one.
-                container.RegisterType(typeof(IObservable<>), typeof(Observable<>), new ContainerControlledLifetimeManager());
-                container.RegisterType(typeof(IObserver<>), typeof(Observer<>), new TransientLifetimeManager());
+                container.RegisterType(typeof(Core.Common.IObservable<>), typeof(Observable<>), new ContainerControlledLifetimeManager());
+                container.RegisterType(typeof(Core.Common.IObserver<>), typeof(Observer<>), new TransientLifetimeManager());
 
                 // InterfaceInterceptor wraps only calls made through the interface, so the logging
                 // behaviour sees nothing called on the concrete type directly.
@@ -134,8 +139,7 @@ namespace ScaleTest
                 container.RegisterInstance<IMessenger>(Messenger.Default);
                 // Must run before Mapper.Engine is registered, so the registered engine already
                 // holds the validated map.
-                InitAutoMapper();
-                container.RegisterInstance(Mapper.Engine);
+                container.RegisterInstance(InitAutoMapper());
                 container.RegisterType<ITinyMessengerHub, TinyMessengerHub>(new ContainerControlledLifetimeManager());
                 container.RegisterType<ICollectionFactory, CollectionFactory>(new TransientLifetimeManager());
                 container.RegisterType<ICommandDispatcher, CommandDispatcherProxy>( new ContainerControlledLifetimeManager());
@@ -192,8 +196,8 @@ namespace ScaleTest
         {
             // True only for Off or Live capture modes; every other mode counts as below the
             // threshold.
-            return snapshot => CaptureMode.Off == snapshot.CaptureMode ||
-                                       CaptureMode.Live == snapshot.CaptureMode ;
+            return snapshot => CaptureMode.Unparsable == snapshot.CaptureMode ||
+                                       CaptureMode.LiveWeight == snapshot.CaptureMode ;
         }
     }
 }

@@ -15,7 +15,6 @@ namespace ScaleTest
   using Core.Model;
   using Core.Services.Api;
   using Core.Services.Indicator;
-  using Core.ViewModel.Api;
   using ScaleTest.CLSTests;
   using ScaleTest.Logging;
   using ScaleTest.Services.Api;
@@ -113,7 +112,7 @@ namespace ScaleTest
     private string AddCellHealthExplanation(string resultStatusExplanation, double testTargetWeight)
     {
       double lowerLimitMv = this.m_preTestDiagnosticData.CellOneRawMilliVoltValue;
-      double upperLimitMv = this.m_preTestDiagnosticData.CellOneRawMilliVoltValue;
+      double upperLimitMv = this.m_preTestDiagnosticData.CellTwoRawMilliVoltValue;
       double lbsPerMv = Convert.ToDouble(Properties.Settings.Default.lbsPerMV);
       double maxLc1MvOutput = lowerLimitMv + (testTargetWeight / lbsPerMv);
       double maxLc2MvOutput = upperLimitMv + (testTargetWeight / lbsPerMv);
@@ -308,7 +307,7 @@ namespace ScaleTest
       this.ScaleStatusTestExplanationTextBlock.Text = result.StatusExplanation;
       // The load-cell limit for the health check is based on the value in the Single Weight tab's
       // text box, not on a health-specific value.
-      double testTargetWeight1 = Convert.ToDouble(this.SingleWeightTextBox.Text);
+      double.TryParse(this.SingleWeightTextBox.Text, out double testTargetWeight1);
       result.StatusExplanation = this.AddCellHealthExplanation(result.StatusExplanation, testTargetWeight1);
       if (result.StatusDescription.Contains("PASSED"))
       {
@@ -595,7 +594,7 @@ namespace ScaleTest
         // This is reached only when no marker is present, so the display string is expected to
         // parse as a number in the current culture.
         double maxLc1MvOutput = this.CalculateMaxMv(this.m_preTestDiagnosticData.CellOneRawMilliVoltValue, Convert.ToDouble(indicatorData.WeightDisplayString), Convert.ToDouble(Properties.Settings.Default.lbsPerMV));
-        double maxLc2MvOutput = this.CalculateMaxMv(this.m_preTestDiagnosticData.CellOneRawMilliVoltValue, Convert.ToDouble(indicatorData.WeightDisplayString), Convert.ToDouble(Properties.Settings.Default.lbsPerMV));
+        double maxLc2MvOutput = this.CalculateMaxMv(this.m_preTestDiagnosticData.CellTwoRawMilliVoltValue, Convert.ToDouble(indicatorData.WeightDisplayString), Convert.ToDouble(Properties.Settings.Default.lbsPerMV));
 
         this.AdditionalTestDescription = Environment.NewLine
                     + "  " + "ADDITIONAL TEST DATA" + Environment.NewLine
@@ -644,7 +643,7 @@ namespace ScaleTest
                     + "The mV for" + $" cell 1 is not within the configured min and max. of {this.GetMinLoadCellMv()} and {this.GetMaxLoadCellMv()}." + Environment.NewLine;
       }
 
-      if (this.m_preTestDiagnosticData.CellOneRawMilliVoltValue >= this.GetMinLoadCellMv() && this.m_preTestDiagnosticData.CellOneRawMilliVoltValue <= this.GetMaxLoadCellMv())
+      if (this.m_preTestDiagnosticData.CellTwoRawMilliVoltValue >= this.GetMinLoadCellMv() && this.m_preTestDiagnosticData.CellTwoRawMilliVoltValue <= this.GetMaxLoadCellMv())
       {
         configuredMvTestString += "    "
                     + "The mV for" + $" cell 2 is within the configured min and max. of {this.GetMinLoadCellMv()} and {this.GetMaxLoadCellMv()}." + Environment.NewLine;
@@ -702,7 +701,7 @@ namespace ScaleTest
                     + "The mV for" + $" cell 1 is not within the configured min and max. of {this.GetMinLoadCellMv()} and {this.GetMaxLoadCellMv()}." + Environment.NewLine;
       }
 
-      if (this.m_preTestDiagnosticData.CellOneRawMilliVoltValue >= this.GetMinLoadCellMv() && this.m_preTestDiagnosticData.CellOneRawMilliVoltValue <= this.GetMaxLoadCellMv())
+      if (this.m_preTestDiagnosticData.CellTwoRawMilliVoltValue >= this.GetMinLoadCellMv() && this.m_preTestDiagnosticData.CellTwoRawMilliVoltValue <= this.GetMaxLoadCellMv())
       {
         configuredMvTestString += "    "
                     + "The mV for" + $" cell 2 is within the configured min and max. of {this.GetMinLoadCellMv()} and {this.GetMaxLoadCellMv()}." + Environment.NewLine;

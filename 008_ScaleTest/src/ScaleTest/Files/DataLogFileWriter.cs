@@ -84,7 +84,7 @@ namespace ScaleTest.Files
             // Creates the folder each time in case it is missing; this has no effect when the
             // folder already exists.
             m_fileSystem.Directory.CreateDirectory ( m_filePath ) ;
-            FileInfoBase fileInfo = m_fileSystem.FileInfo.FromFileName ( absoluteFilePath ) ;
+            IFileInfo fileInfo = m_fileSystem.FileInfo.FromFileName ( absoluteFilePath ) ;
             // The file is opened, written and closed for every message, so no handle stays open
             // between records.
             using ( StreamWriter streamWriter = CreateStreamWriter ( CreateFileStream ( fileInfo ) ) )
@@ -99,7 +99,7 @@ namespace ScaleTest.Files
         /// Existing files are appended to; new files are created. FileShare.Read lets readers open
         /// the log while it is being written.
         /// </summary>
-        private static Stream CreateFileStream ( FileInfoBase fileInfo )
+        private static Stream CreateFileStream ( IFileInfo fileInfo )
         {
             return fileInfo.Exists
                        ? fileInfo.Open ( FileMode.Append , FileAccess.Write , FileShare.Read )

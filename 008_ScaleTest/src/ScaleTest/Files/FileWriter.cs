@@ -32,7 +32,7 @@ namespace ScaleTest.Files
 
         private void WriteMessageToFile(string filePath, string data)
         {
-            FileInfoBase fileInfo = m_fileSystem.FileInfo.FromFileName(filePath);
+            IFileInfo fileInfo = m_fileSystem.FileInfo.FromFileName(filePath);
 
             // Disposing the writer also disposes the file stream it wraps.
             using(StreamWriter stream = CreateStreamWriter(CreateFileStream(fileInfo)))
@@ -42,7 +42,7 @@ namespace ScaleTest.Files
             }
         }
 
-        private static Stream CreateFileStream(FileInfoBase fileInfo)
+        private static Stream CreateFileStream(IFileInfo fileInfo)
         {
             // Truncate fails on a missing file, so it is used only when the file exists; either
             // way the old contents are gone before writing.

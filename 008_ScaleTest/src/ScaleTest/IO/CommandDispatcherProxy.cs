@@ -16,11 +16,11 @@ namespace ScaleTest.IO
     public class CommandDispatcherProxy : ICommandDispatcher , IDisposable
     {
         private readonly ICommandRequestApiClient m_commandRequestApiClient ;
-        private readonly IMappingEngine m_mappingEngine ;
+        private readonly IMapper m_mappingEngine ;
         private TinyMessageSubscriptionToken m_commandMessageSubscriptionToken ;
 
         public CommandDispatcherProxy ( ITinyMessengerHub tinyMessengerHub ,
-                                        IMappingEngine mappingEngine ,
+                                        IMapper mappingEngine ,
                                         ICommandRequestApiClient commandRequestApiClient )
         {
             m_mappingEngine = mappingEngine ;
@@ -49,7 +49,7 @@ namespace ScaleTest.IO
         public async Task < string > RequestCommandSetAsync ( CommandType command , string setValue )
         {
             CommandRequest request = CreateCommandRequest ( command , setValue ) ;
-            request.CommandRequestType = CommandRequestType.Set ;
+            request.CommandRequestType = CommandRequestType.SetTerminatedCommand ;
             ClientCommandRequest clientRequest = CreateClientCommandRequest ( request ) ;
             // ConfigureAwait(false) lets the continuation run off the captured context, so code
             // blocking on this task from the UI thread does not wait on itself.
@@ -60,7 +60,7 @@ namespace ScaleTest.IO
         public async Task < string > RequestCommandValueAsync ( CommandType command )
         {
             CommandRequest request = CreateCommandRequest ( command ) ;
-            request.CommandRequestType = CommandRequestType.Value ;
+            request.CommandRequestType = CommandRequestType.GetTerminatedCommand ;
             ClientCommandRequest clientRequest = CreateClientCommandRequest ( request ) ;
             CommandResponse response = await m_commandRequestApiClient.RequestAsync ( clientRequest ).ConfigureAwait ( false ) ;
             return response.ProcessedResponse ;
@@ -69,7 +69,7 @@ namespace ScaleTest.IO
         public Task < CommandResponse > RequestNonTerminatedCommandAsync ( CommandType command )
         {
             CommandRequest request = CreateCommandRequest ( command ) ;
-            request.CommandRequestType = CommandRequestType.CommandNoTerminating ;
+            request.CommandRequestType = CommandRequestType.GetNonTerminatedCommand ;
             ClientCommandRequest clientRequest = CreateClientCommandRequest ( request ) ;
             return m_commandRequestApiClient.RequestAsync ( clientRequest ) ;
         }
@@ -79,8 +79,8 @@ namespace ScaleTest.IO
         /// </summary>
         public Task < CommandResponse > RequestNonTerminatedDataAsync ( string data )
         {
-            CommandRequest request = CreateCommandRequest ( CommandType.NoCommand , data : data ) ;
-            request.CommandRequestType = CommandRequestType.DataNoTerminating ;
+            CommandRequest request = CreateCommandRequest ( CommandType.NotImplemented , data : data ) ;
+            request.CommandRequestType = CommandRequestType.GetNonTerminatedData ;
             ClientCommandRequest clientRequest = CreateClientCommandRequest ( request ) ;
             return m_commandRequestApiClient.RequestAsync ( clientRequest ) ;
         }
@@ -88,7 +88,7 @@ namespace ScaleTest.IO
         public Task < CommandResponse > RequestSetAsync ( CommandType command , string setValue )
         {
             CommandRequest request = CreateCommandRequest ( command , setValue ) ;
-            request.CommandRequestType = CommandRequestType.Set ;
+            request.CommandRequestType = CommandRequestType.SetTerminatedCommand ;
             ClientCommandRequest clientRequest = CreateClientCommandRequest ( request ) ;
             return m_commandRequestApiClient.RequestAsync ( clientRequest ) ;
         }
@@ -98,8 +98,8 @@ namespace ScaleTest.IO
         /// </summary>
         public Task < CommandResponse > RequestTerminatedDataAsync ( string data )
         {
-            CommandRequest request = CreateCommandRequest ( CommandType.NoCommand , data : data ) ;
-            request.CommandRequestType = CommandRequestType.DataAndTerminating ;
+            CommandRequest request = CreateCommandRequest ( CommandType.NotImplemented , data : data ) ;
+            request.CommandRequestType = CommandRequestType.GetTerminatedData ;
             ClientCommandRequest clientRequest = CreateClientCommandRequest ( request ) ;
             return m_commandRequestApiClient.RequestAsync ( clientRequest ) ;
         }
@@ -107,7 +107,7 @@ namespace ScaleTest.IO
         public Task < CommandResponse > RequestValueAsync ( CommandType command )
         {
             CommandRequest request = CreateCommandRequest ( command ) ;
-            request.CommandRequestType = CommandRequestType.Value ;
+            request.CommandRequestType = CommandRequestType.GetTerminatedCommand ;
             ClientCommandRequest clientRequest = CreateClientCommandRequest ( request ) ;
             return m_commandRequestApiClient.RequestAsync ( clientRequest ) ;
         }
@@ -136,7 +136,7 @@ namespace ScaleTest.IO
         private void HandleCommandMessage ( CommandMessage message )
         {
             CommandRequest request = CreateCommandRequest ( message.Command ) ;
-            request.CommandRequestType = CommandRequestType.Value ;
+            request.CommandRequestType = CommandRequestType.GetTerminatedCommand ;
             ClientCommandRequest clientRequest = CreateClientCommandRequest ( request ) ;
             m_commandRequestApiClient.RequestAsync ( clientRequest ) ;
         }

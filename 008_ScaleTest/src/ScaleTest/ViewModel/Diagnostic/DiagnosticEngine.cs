@@ -28,7 +28,7 @@ namespace ScaleTest.ViewModel.Diagnostic
         {
             // Only Success and SuccessWithExtendedResponse count as cleared; IsValid is not
             // consulted here.
-            CommandResponse response = GetCommandValueResponse ( CommandType.ClearDiagnosticFlags ) ;
+            CommandResponse response = GetCommandValueResponse ( CommandType.DiagnosticStatusClear ) ;
             return IsResponseTypeAcceptable ( response.CommandResponseType ) ;
         }
 
@@ -94,14 +94,14 @@ namespace ScaleTest.ViewModel.Diagnostic
 
         private CommandResponse GetCellOneMilliVolt ( DiagnosticViewModelData viewModelData )
         {
-            CommandResponse response = GetCommandValueResponse ( CommandType.CellOneRawMilliVolt ) ;
+            CommandResponse response = GetCommandValueResponse ( CommandType.Lc1RawVoltage ) ;
             viewModelData.CellOneRawMilliVolt = response.ProcessedResponse ;
             return response ;
         }
 
         private CommandResponse GetCellTwoMilliVolt ( DiagnosticViewModelData viewModelData )
         {
-            CommandResponse response = GetCommandValueResponse ( CommandType.CellTwoRawMilliVolt ) ;
+            CommandResponse response = GetCommandValueResponse ( CommandType.Lc2RawVoltage ) ;
             viewModelData.CellTwoRawMilliVolt = response.ProcessedResponse ;
             return response ;
         }
@@ -206,8 +206,8 @@ namespace ScaleTest.ViewModel.Diagnostic
         /// </summary>
         private static bool IsResponseTypeAcceptable ( CommandResponseType responseType )
         {
-            return CommandResponseType.Success == responseType ||
-                   CommandResponseType.SuccessWithExtendedResponse == responseType ;
+            return CommandResponseType.Ok == responseType ||
+                   CommandResponseType.Data == responseType ;
         }
     }
 }
