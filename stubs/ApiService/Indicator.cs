@@ -33,7 +33,7 @@ namespace ApiService
             ["SC1.CAPACITY"] = "10000|5|lb", ["SC1.PRI.UNITS"] = "LB", ["SC1.ZRANGE"] = "2", ["IMCWTHSD"] = "50", ["ERRTOL"] = "1",
             ["SC1.WVAL"] = "0", ["LC1.TRIM"] = "1.0000", ["LC2.TRIM"] = "1.0000",
             ["LC1.RMV"] = "0.000", ["LC2.RMV"] = "0.000", ["VOLTSPS"] = "12.00", ["VOLTSEXC"] = "5.00",
-            ["DIA.CELLCONNECT"] = "0", ["DIA.OVERLOAD"] = "0", ["DIA.UNDERLOAD"] = "0", ["DIA.PS"] = "0", ["DIA.PSEXC"] = "0",
+            ["DIA.CELLCONNECT"] = "0", ["DIA.OVERLOAD"] = "0", ["DIA.UNDERLOAD"] = "0", ["DIA.PS"] = "OK", ["DIA.PSEXC"] = "0",
             ["DIA.SDALL"] = "0.0", ["ZEROCHANGE"] = "0", ["SC1.WLIN.PTS"] = "0",
             ["SC1.WLIN.V1"] = "0", ["SC1.WLIN.V2"] = "0", ["SC1.WLIN.V3"] = "0", ["SC1.WLIN.V4"] = "0", ["SC1.WLIN.V5"] = "0",
             ["SC1.WLIN.W1"] = "0", ["SC1.WLIN.W2"] = "0", ["SC1.WLIN.W3"] = "0", ["SC1.WLIN.W4"] = "0", ["SC1.WLIN.W5"] = "0",
