@@ -30,13 +30,16 @@ using Core.Parsers;
 using Core.Services.Api;
 using Core.Services.Indicator;
 using Core.Settings;
+using Core.Services.Settings;
 using Core.Support.Security;
 using Core.UnityContrib;
 using Core.Windows.Wpf.Services;
 using GalaSoft.MvvmLight.Messaging;
 using log4net;
-using Microsoft.Practices.ServiceLocation;
-using Microsoft.Practices.Unity;
+using CommonServiceLocator;
+using Unity;
+using Unity.Injection;
+using Unity.Lifetime;
 using Microsoft.Practices.Unity.InterceptionExtension;
 using TinyMessenger;
 
@@ -139,7 +142,7 @@ namespace Client
                     .RegisterType<IIndicatorDataApiClient, IndicatorDataApiClient>( new TransientLifetimeManager())
                     .RegisterType<IResetIndicatorApiClient, ResetIndicatorApiClient>( new TransientLifetimeManager())
                     .RegisterType<IScaleCommunicationsSettingsApiClient, ScaleCommunicationsSettingsApiClient>( new TransientLifetimeManager())
-                    .RegisterType<IServiceSettingsApiClient, ServiceSettingsApiClient>( new TransientLifetimeManager())
+                    .RegisterType<IServiceSettings, ServiceSettingsApiClient>( new TransientLifetimeManager())
                     .RegisterType<IAvailableSerialPorts, SerialPortsApiClient>( new TransientLifetimeManager())
                     .RegisterType<IPrintTicketApiClient, PrintTicketApiClient>( new TransientLifetimeManager())
                     .RegisterType<IRefreshIndicatorDataApiClient, RefreshIndicatorDataApiClient>( new TransientLifetimeManager())
@@ -239,7 +242,7 @@ namespace Client
         /// </summary>
         private static Func<IClsmSnapshot, bool> ThresholdDetectFunc()
         {
-            Func<IClsmSnapshot, bool> isIndicatorDataSnapshot = snapshot => ((((CaptureMode.ProgramDownload == snapshot.CaptureMode) || (CaptureMode.ProgramVerification == snapshot.CaptureMode))));
+            Func<IClsmSnapshot, bool> isIndicatorDataSnapshot = snapshot => ((((CaptureMode.InMotionWeight == snapshot.CaptureMode) || (CaptureMode.AcquiredWeight == snapshot.CaptureMode))));
             return isIndicatorDataSnapshot;
         }
     }

@@ -3,6 +3,7 @@ using Core.Common;
 using Core.Model;
 using Client.Model.Messages;
 using Core.Enums;
+using Core.Parsers.TokenHandlers;
 using TinyMessenger;
 
 namespace Client.DataLoggers
@@ -67,8 +68,8 @@ namespace Client.DataLoggers
     {
       // Snapshots in any other capture mode produce no data line, although the new-weighment
       // marker can still be written for them.
-      return commandSnapshot.CaptureMode == CaptureMode.MovingDataMode ||
-             commandSnapshot.CaptureMode == CaptureMode.StaticDataMode;
+      return commandSnapshot.CaptureMode == CaptureMode.InMotionWeight ||
+             commandSnapshot.CaptureMode == CaptureMode.AcquiredWeight;
     }
 
     /// <summary>

@@ -139,7 +139,7 @@ namespace Client.Files
     /// </summary>
     /// <param name="fileInfo">The file information to use.</param>
     /// <returns>A FileStream.</returns>
-    private static Stream CreateFileStream(FileInfoBase fileInfo)
+    private static Stream CreateFileStream(IFileInfo fileInfo)
     {
       // FileShare.Read lets other programs read the log while a line is being written, but not
       // write to it. An existing file is opened in append mode, so earlier readings in the same

@@ -37,7 +37,7 @@ namespace Client.Files
       }
     }
 
-    private static Stream CreateFileStream(FileInfoBase fileInfo)
+    private static Stream CreateFileStream(IFileInfo fileInfo)
     {
       // An existing file is truncated, so each write replaces the whole file rather than appending
       // to it. The parent folder is not created here.

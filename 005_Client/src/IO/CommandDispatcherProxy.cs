@@ -15,14 +15,14 @@ namespace Client.IO
     /// </summary>
     public class CommandDispatcherProxy : ICommandDispatcher, IDisposable
     {
-        private readonly IMappingEngine m_mappingEngine;
+        private readonly IMapper m_mappingEngine;
         private readonly ICommandRequestApiClient m_commandRequestApiClient;
         
         private TinyMessageSubscriptionToken m_commandMessageSubscriptionToken;
         
         public CommandDispatcherProxy(
             ITinyMessengerHub tinyMessengerHub,
-            IMappingEngine mappingEngine,
+            IMapper mappingEngine,
             ICommandRequestApiClient commandRequestApiClient)
         {
             m_mappingEngine = mappingEngine;
@@ -50,7 +50,7 @@ namespace Client.IO
             string setValue)
         {
             var commandRequest = CreateCommandRequest(command, setValue);
-            commandRequest.CommandRequestType = CommandRequestType.CommandSet;
+            commandRequest.CommandRequestType = CommandRequestType.SetTerminatedCommand;
             var clientCommandRequest = CreateClientCommandRequest(commandRequest);
             // An invalid response still yields its ProcessedResponse, so callers must handle a
             // null or empty value on failure.
@@ -63,7 +63,7 @@ namespace Client.IO
         public async Task<string> RequestCommandValueAsync(CommandType command)
         {
             var commandRequest = CreateCommandRequest(command);
-            commandRequest.CommandRequestType = CommandRequestType.CommandValue;
+            commandRequest.CommandRequestType = CommandRequestType.GetTerminatedCommand;
             var clientCommandRequest = CreateClientCommandRequest(commandRequest);
             var response =
                 await m_commandRequestApiClient.RequestAsync(clientCommandRequest)
@@ -74,18 +74,18 @@ namespace Client.IO
         public Task<CommandResponse> RequestNonTerminatedCommandAsync(CommandType command)
         {
             var commandRequest = CreateCommandRequest(command);
-            commandRequest.CommandRequestType = CommandRequestType.NonTerminatedCommand;
+            commandRequest.CommandRequestType = CommandRequestType.GetNonTerminatedCommand;
             var clientCommandRequest = CreateClientCommandRequest(commandRequest);
             return m_commandRequestApiClient.RequestAsync(clientCommandRequest);
         }
         
         /// <summary>
-        /// Raw data is always sent under the ConfigurationParameter command type.
+        /// Raw data is always sent under the NotImplemented command type, as in Core.
         /// </summary>
         public Task<CommandResponse> RequestNonTerminatedDataAsync(string data)
         {
-            var commandRequest = CreateCommandRequest(CommandType.ConfigurationParameter, data: data);
-            commandRequest.CommandRequestType = CommandRequestType.NonTerminatedData;
+            var commandRequest = CreateCommandRequest(CommandType.NotImplemented, data: data);
+            commandRequest.CommandRequestType = CommandRequestType.GetNonTerminatedData;
             var clientCommandRequest = CreateClientCommandRequest(commandRequest);
             return m_commandRequestApiClient.RequestAsync(clientCommandRequest);
         }
@@ -93,15 +93,15 @@ namespace Client.IO
         public Task<CommandResponse> RequestSetAsync(CommandType command, string setValue)
         {
             var commandRequest = CreateCommandRequest(command, setValue);
-            commandRequest.CommandRequestType = CommandRequestType.CommandSet;
+            commandRequest.CommandRequestType = CommandRequestType.SetTerminatedCommand;
             var clientCommandRequest = CreateClientCommandRequest(commandRequest);
             return m_commandRequestApiClient.RequestAsync(clientCommandRequest);
         }
         
         public Task<CommandResponse> RequestTerminatedDataAsync(string data)
         {
-            var commandRequest = CreateCommandRequest(CommandType.ConfigurationParameter, data: data);
-            commandRequest.CommandRequestType = CommandRequestType.TerminatedData;
+            var commandRequest = CreateCommandRequest(CommandType.NotImplemented, data: data);
+            commandRequest.CommandRequestType = CommandRequestType.GetTerminatedData;
             var clientCommandRequest = CreateClientCommandRequest(commandRequest);
             return m_commandRequestApiClient.RequestAsync(clientCommandRequest);
         }
@@ -109,7 +109,7 @@ namespace Client.IO
         public Task<CommandResponse> RequestValueAsync(CommandType command)
         {
             var commandRequest = CreateCommandRequest(command);
-            commandRequest.CommandRequestType = CommandRequestType.CommandValue;
+            commandRequest.CommandRequestType = CommandRequestType.GetTerminatedCommand;
             var clientCommandRequest = CreateClientCommandRequest(commandRequest);
             return m_commandRequestApiClient.RequestAsync(clientCommandRequest);
         }
@@ -149,7 +149,7 @@ namespace Client.IO
         private void HandleCommandMessage(CommandMessage message)
         {
             var commandRequest = CreateCommandRequest(message.Command);
-            commandRequest.CommandRequestType = CommandRequestType.CommandValue;
+            commandRequest.CommandRequestType = CommandRequestType.GetTerminatedCommand;
             var clientCommandRequest = CreateClientCommandRequest(commandRequest);
             m_commandRequestApiClient.RequestAsync(clientCommandRequest);
         }

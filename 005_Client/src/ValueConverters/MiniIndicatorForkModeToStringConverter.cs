@@ -25,11 +25,11 @@ namespace Client.ValueConverters
 
             switch (mode)
             {
-                case ForkliftMode.LoadMode:
+                case ForkliftMode.Unparsable:
                     return MODE_HEADING;
-                case ForkliftMode.StaticMode:
+                case ForkliftMode.Static:
                     return MODE_HEADING + "STATIC";
-                case ForkliftMode.DynamicMode:
+                case ForkliftMode.InMotion:
                     return MODE_HEADING + "IN-MOTION";
                 default:
                     return MODE_HEADING;

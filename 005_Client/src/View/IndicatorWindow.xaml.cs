@@ -5,7 +5,7 @@ using Client.Model.Application;
 using Client.Services.Application;
 using Client.ViewModel;
 using Core.Windows.Wpf.Services;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace Client.View
 {

@@ -1,12 +1,11 @@
 using System;
 using System.Windows;
 using Client.Services.Application;
-using Client.Utilities;
 using Client.ViewModel;
 using Core.Model.Settings;
 using Core.Windows.Wpf.Services;
 using Core.Windows.Wpf.ViewModels;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace Client.View
 {

@@ -3,7 +3,7 @@ using Client.ViewModel.Configuration;
 using Client.ViewModel.Diagnostic;
 using Client.ViewModel.Indicator;
 using Client.ViewModel.Options;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace Client.ViewModel
 {

@@ -21,7 +21,7 @@ namespace Client.Model.Messages
         {
             Sender = null;
             // Clears Topmost first so the launched app can come to the front over the main window.
-            Application.Current.MainWindow.Topmost = false;
+            System.Windows.Application.Current.MainWindow.Topmost = false;
             System.Threading.Tasks.Task.Run(() => 
             {
                 try

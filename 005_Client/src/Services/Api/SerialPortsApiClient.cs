@@ -8,7 +8,7 @@ using log4net;
 
 namespace Client.Services.Api
 {
-    public class SerialPortsApiClient : ISerialPortsApiClient, IAvailableSerialPorts
+    public class SerialPortsApiClient : IAvailableSerialPorts
     {
         private readonly ILog m_logger;
         private readonly IHttpClientFactory m_httpClientFactory;

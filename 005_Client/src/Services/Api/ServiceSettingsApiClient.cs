@@ -9,7 +9,7 @@ using log4net;
 
 namespace Client.Services.Api
 {
-    public class ServiceSettingsApiClient : IServiceSettingsApiClient, IServiceSettings
+    public class ServiceSettingsApiClient : IServiceSettings
     {
         private readonly ILog m_logger;
         private readonly IHttpClientFactory m_httpClientFactory;

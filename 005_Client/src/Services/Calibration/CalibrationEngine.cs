@@ -1,4 +1,3 @@
-using Client.Enums;
 using Client.Model.Calibration;
 using Client.Services.Calibration.Steps;
 using Client.ViewModel.Calibration;

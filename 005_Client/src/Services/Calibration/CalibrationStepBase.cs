@@ -162,7 +162,7 @@ namespace Client.Services.Calibration
         /// </summary>
         public async Task<double?> GetSpanWeightAsync()
         {
-            if (double.TryParse(await CommandDispatcher.RequestCommandValueAsync(CommandType.SpanValue).ConfigureAwait(false), NumberStyles.Float, NumberFormatInfo.CurrentInfo, out double spanWeight))
+            if (double.TryParse(await CommandDispatcher.RequestCommandValueAsync(CommandType.SpanWeight).ConfigureAwait(false), NumberStyles.Float, NumberFormatInfo.CurrentInfo, out double spanWeight))
             {
                 return spanWeight;
             }
@@ -242,7 +242,7 @@ namespace Client.Services.Calibration
         /// </summary>
         public bool GetLinearWeights()
         {
-            var response = CommandDispatcher.RequestCommandValueAsync(CommandType.LinearValueOne).GetAwaiter().GetResult();
+            var response = CommandDispatcher.RequestCommandValueAsync(CommandType.LinearOneWeight).GetAwaiter().GetResult();
             double? linearWeight;
 
             if (IsValidCommandResponse(response))
@@ -253,7 +253,7 @@ namespace Client.Services.Calibration
                 CalibrationViewModelData.LinearWeightOneDisplay = $"Linear Weight 1:  {linearWeight}";
                 CalibrationViewModelData.LinearWeightOne = linearWeight;
 
-                response = CommandDispatcher.RequestCommandValueAsync(CommandType.LinearValueTwo).GetAwaiter().GetResult();
+                response = CommandDispatcher.RequestCommandValueAsync(CommandType.LinearTwoWeight).GetAwaiter().GetResult();
             }
             else
             {
@@ -267,7 +267,7 @@ namespace Client.Services.Calibration
                 CalibrationViewModelData.LinearWeightTwoDisplay = $"Linear Weight 2:  {linearWeight}";
                 CalibrationViewModelData.LinearWeightTwo = linearWeight;
 
-                response = CommandDispatcher.RequestCommandValueAsync(CommandType.LinearValueThree).GetAwaiter().GetResult();
+                response = CommandDispatcher.RequestCommandValueAsync(CommandType.LinearThreeWeight).GetAwaiter().GetResult();
             }
             else
             {
@@ -281,7 +281,7 @@ namespace Client.Services.Calibration
                 CalibrationViewModelData.LinearWeightThreeDisplay = $"Linear Weight 3:  {linearWeight}";
                 CalibrationViewModelData.LinearWeightThree = linearWeight;
 
-                response = CommandDispatcher.RequestCommandValueAsync(CommandType.LinearValueFour).GetAwaiter().GetResult();
+                response = CommandDispatcher.RequestCommandValueAsync(CommandType.LinearFourWeight).GetAwaiter().GetResult();
             }
             else
             {
@@ -294,7 +294,7 @@ namespace Client.Services.Calibration
                 linearWeight = ConvertToNullableDouble(response);
                 CalibrationViewModelData.LinearWeightFourDisplay = $"Linear Weight 4:  {linearWeight}";
                 CalibrationViewModelData.LinearWeightFour = linearWeight;
-                response = CommandDispatcher.RequestCommandValueAsync(CommandType.LinearValueFive).GetAwaiter().GetResult();
+                response = CommandDispatcher.RequestCommandValueAsync(CommandType.LinearFiveWeight).GetAwaiter().GetResult();
             }
             else
             {
@@ -459,10 +459,10 @@ namespace Client.Services.Calibration
             m_commandResponseToResponseType = new Dictionary<string, CommandResponseType>()
             {
                 {COMMAND_OK_RESPONSE,CommandResponseType.Ok},
-                {COMMAND_RANGE_ERROR_RESPONSE,CommandResponseType.Range},
-                {COMMAND_PRIVILEGE_ERROR_RESPONSE,CommandResponseType.Privilege},
-                {COMMAND_UNKNOWN_ERROR_RESPONSE,CommandResponseType.Unknown},
-                {COMMAND_COMMS_ERROR_RESPONSE, CommandResponseType.Comms},
+                {COMMAND_RANGE_ERROR_RESPONSE,CommandResponseType.RangeError},
+                {COMMAND_PRIVILEGE_ERROR_RESPONSE,CommandResponseType.PrivilegeError},
+                {COMMAND_UNKNOWN_ERROR_RESPONSE,CommandResponseType.UnknownCommandError},
+                {COMMAND_COMMS_ERROR_RESPONSE, CommandResponseType.CommunicationsError},
                 {COMMAND_ERROR_RESPONSE,CommandResponseType.Error},
                 {COMMAND_NO_RESPONSE_ERROR_RESPONSE,CommandResponseType.NoResponseError},
                 {COMMAND_MODE_ERROR_RESPONSE,CommandResponseType.ModeError},
@@ -481,10 +481,10 @@ namespace Client.Services.Calibration
         {
             m_responseTypeToUserMessage = new Dictionary<CommandResponseType, string>()
             {
-                {CommandResponseType.Privilege, COMMAND_PRIVILEGE_ERROR_USER_MESSAGE},
-                {CommandResponseType.Range, COMMAND_RANGE_ERROR_USER_MESSAGE},
-                {CommandResponseType.Comms, COMMAND_COMMS_ERROR_USER_MESSAGE},
-                {CommandResponseType.Unknown, COMMAND_UNKNOWN_ERROR_USER_MESSAGE},
+                {CommandResponseType.PrivilegeError, COMMAND_PRIVILEGE_ERROR_USER_MESSAGE},
+                {CommandResponseType.RangeError, COMMAND_RANGE_ERROR_USER_MESSAGE},
+                {CommandResponseType.CommunicationsError, COMMAND_COMMS_ERROR_USER_MESSAGE},
+                {CommandResponseType.UnknownCommandError, COMMAND_UNKNOWN_ERROR_USER_MESSAGE},
                 {CommandResponseType.NoResponseError, COMMAND_NO_RESPONSE_ERROR_USER_MESSAGE },
                 {CommandResponseType.Error,COMMAND_UNKNOWN_ERROR_USER_MESSAGE},
                 {CommandResponseType.ModeError,COMMAND_MODE_ERROR_USER_MESSAGE},
@@ -509,7 +509,7 @@ namespace Client.Services.Calibration
         {
             if (!m_commandResponseToResponseType.ContainsKey(response))
             {
-                return CommandResponseType.None;
+                return CommandResponseType.Data;
             }
 
             return m_commandResponseToResponseType[response];
@@ -521,7 +521,7 @@ namespace Client.Services.Calibration
         /// </summary>
         private static bool IsResponseTypeAcceptable(CommandResponseType responseType)
         {
-            return ((CommandResponseType.Ok == responseType) || (CommandResponseType.None == responseType));
+            return ((CommandResponseType.Ok == responseType) || (CommandResponseType.Data == responseType));
         }
 
         /// <summary>

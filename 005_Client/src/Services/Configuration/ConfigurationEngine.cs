@@ -71,7 +71,7 @@ namespace Client.Services.Configuration
         {
             // Linear devices skip the final weight threshold read and only flag the grey-JBox-only
             // data as disabled.
-            if (m_deviceType != DeviceType.Linear)
+            if (m_deviceType != DeviceType.RedJBox)
                 return new List<Func<ConfigurationData, Task<ConfigurationData>>>
                 {
                     GetPrimaryUnitsAsync,
@@ -125,7 +125,7 @@ namespace Client.Services.Configuration
         /// </summary>
         public IList<Func<ConfigurationData, Task<ConfigurationData>>> GetConfigurationSetCommands()
         {
-            if (m_deviceType != DeviceType.Linear)
+            if (m_deviceType != DeviceType.RedJBox)
 
                 return new List<Func<ConfigurationData, Task<ConfigurationData>>>
                 {
@@ -208,11 +208,11 @@ namespace Client.Services.Configuration
             }
 
             var enumEvaluator = m_enumEvaluatorFactory.Create<PrimaryUnits>();
-            configurationData.PrimaryUnits = enumEvaluator.ParseEnum(commandResponse.ProcessedResponse, PrimaryUnits.Undefined);
+            configurationData.PrimaryUnits = enumEvaluator.ParseEnum(commandResponse.ProcessedResponse, PrimaryUnits.Unparsable);
 
             // Undefined doubles as the parse-failure fallback, so a scale reply that names it is
             // also rejected.
-            if (configurationData.PrimaryUnits == PrimaryUnits.Undefined)
+            if (configurationData.PrimaryUnits == PrimaryUnits.Unparsable)
             {
                 configurationData.IsValid = false;
                 configurationData.UserMessage = INVALID_ENUM_DATA_USER_MESSAGE;

@@ -10,8 +10,10 @@ namespace Client.Services.Configuration
     /// <summary>
     /// Configuration steps and raw command access for a scale; the command lists depend on the
     /// current device type.
+    /// The command lists let a caller apply each configuration read or write in turn, passing the
+    /// data along.
     /// </summary>
-    public interface IConfigurationEngine
+    public interface IConfigurationEngine : IDisposable
     {
         IList<Func<ConfigurationData, Task<ConfigurationData>>> GetConfigurationValueCommands();
 
@@ -28,6 +30,7 @@ namespace Client.Services.Configuration
         Task<CommandResponse> RequestNonTerminatedCommandAsync(CommandType command);
 
         /// <summary>
+        /// Returns whether the save succeeded.
         /// Resolves false on a write failure instead of faulting.
         /// </summary>
         Task<bool> SaveDataToFileAsync(string filePath, string data);

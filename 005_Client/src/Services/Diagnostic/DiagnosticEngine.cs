@@ -33,9 +33,9 @@ namespace Client.Services.Diagnostic
         /// </summary>
         public bool ClearDiagnosticFlags()
         {
-            // Clearing the flags works by asking for StatusLine5. Success means either a value or
+            // Clearing the flags works by asking for DiagnosticStatusClear. Success means either a value or
             // no data came back.
-            var response = GetCommandValueResponse(commandType: CommandType.StatusLine5);
+            var response = GetCommandValueResponse(commandType: CommandType.DiagnosticStatusClear);
             return IsResponseTypeAcceptable(response.CommandResponseType);
         }
 
@@ -105,7 +105,7 @@ namespace Client.Services.Diagnostic
 
         private CommandResponse GetCellConnectionStatus(DiagnosticViewModelData viewModelData)
         {
-            var response = GetCommandValueResponse(commandType: CommandType.ChannelStatus);
+            var response = GetCommandValueResponse(commandType: CommandType.CellConnectionStatus);
             viewModelData.CellConnectionStatus = response.ProcessedResponse;
             return response;
         }
@@ -119,14 +119,14 @@ namespace Client.Services.Diagnostic
 
         private CommandResponse GetCellOneMilliVolt(DiagnosticViewModelData viewModelData)
         {
-            var response = GetCommandValueResponse(commandType: CommandType.CellOneMv);
+            var response = GetCommandValueResponse(commandType: CommandType.Lc1RawVoltage);
             viewModelData.CellOneRawMilliVolt = response.ProcessedResponse;
             return response;
         }
 
         private CommandResponse GetCellTwoMilliVolt(DiagnosticViewModelData viewModelData)
         {
-            var response = GetCommandValueResponse(commandType: CommandType.CellTwoMv);
+            var response = GetCommandValueResponse(commandType: CommandType.Lc2RawVoltage);
             viewModelData.CellTwoRawMilliVolt = response.ProcessedResponse;
             return response;
         }
@@ -140,7 +140,7 @@ namespace Client.Services.Diagnostic
         {
             // Blocks synchronously on the dispatcher. The whole diagnostic run takes as long as
             // all its round trips added together.
-            return m_commandDispatcher.RequestValueAsync(commandType: commandType).GetAwaiter().GetResult();
+            return m_commandDispatcher.RequestValueAsync(command: commandType).GetAwaiter().GetResult();
         }
 
         private CommandResponse GetExcitationStatus(DiagnosticViewModelData viewModelData)
@@ -236,7 +236,7 @@ namespace Client.Services.Diagnostic
         private static bool IsResponseTypeAcceptable(CommandResponseType responseType)
         {
             // NoData counts as success as well as Value.
-            return responseType == CommandResponseType.Value || responseType == CommandResponseType.NoData;
+            return responseType == CommandResponseType.Data || responseType == CommandResponseType.Ok;
         }
     }
 }

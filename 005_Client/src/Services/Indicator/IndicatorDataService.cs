@@ -16,7 +16,7 @@ namespace Client.Services.Indicator
         private readonly log4net.ILog m_logger;
 
         private readonly IActionRepeater m_getIndicatorDataAction;
-        private readonly IObservable<IIndicatorViewModelData> m_indicatorObservable;
+        private readonly Core.Common.IObservable<IIndicatorViewModelData> m_indicatorObservable;
         private readonly IIndicatorDataApiClient m_indicatorDataApiClient;
 
         /// <summary>
@@ -26,7 +26,7 @@ namespace Client.Services.Indicator
         /// </summary>
         public IndicatorDataService(log4net.ILog logger,
                                     IActionRepeater actionRepeater,
-                                    IObservable<IIndicatorViewModelData> observable,
+                                    Core.Common.IObservable<IIndicatorViewModelData> observable,
                                     IIndicatorDataApiClient indicatorDataApiClient)
         {
             m_logger = logger;
@@ -74,7 +74,7 @@ namespace Client.Services.Indicator
 
         private IActionRepeater InitializeActionRepeater(IActionRepeater actionRepeater)
         {
-            actionRepeater.Initialize(action: GetIndicatorData, updatePeriodMilliseconds: 60d);
+            actionRepeater.Initialize(action: GetIndicatorData, repeatRateHz: 1000d / 60d);
             return actionRepeater;
         }
 

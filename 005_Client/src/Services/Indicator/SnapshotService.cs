@@ -17,12 +17,12 @@ namespace Client.Services.Indicator
         private readonly log4net.ILog m_logger;
 
         private readonly IActionRepeater m_getSnapshotAction;
-        private readonly IObservable<ClsmSnapshot> m_snapshotObservable;
+        private readonly Core.Common.IObservable<ClsmSnapshot> m_snapshotObservable;
         private readonly ISnapshotApiClient m_snapshotApiClient;
 
         public SnapshotService(log4net.ILog logger,
                                     IActionRepeater actionRepeater,
-                                    IObservable<ClsmSnapshot> observable,
+                                    Core.Common.IObservable<ClsmSnapshot> observable,
                                     ISnapshotApiClient snapshotApiClient)
         {
             m_logger = logger;
@@ -65,7 +65,7 @@ namespace Client.Services.Indicator
 
         private IActionRepeater InitializeActionRepeater(IActionRepeater actionRepeater)
         {
-            actionRepeater.Initialize(action: GetSnapshot, updatePeriodMilliseconds: 60d);
+            actionRepeater.Initialize(action: GetSnapshot, repeatRateHz: 1000d / 60d);
             return actionRepeater;
         }
 

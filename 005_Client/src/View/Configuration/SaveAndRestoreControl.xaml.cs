@@ -1,5 +1,5 @@
 using Client.Model.Messages;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Microsoft.Win32;
 using System;
 using System.Windows;

@@ -183,11 +183,11 @@ namespace Client.ViewModel.Configuration
             // abbreviations; any other value shows as an unknown device.
             switch (deviceType)
             {
-                case DeviceType.Unknown:
+                case DeviceType.Unparsable:
                     return CURRENT_STATE_UNKNOWN_DEVICE;
 
-                case DeviceType.JPlus:
-                case DeviceType.JBox:
+                case DeviceType.GrayJBox:
+                case DeviceType.RedJBox:
                     var currentStateDeviceType = GetEnumAbbreviation(deviceType);
                     var currentStateIsLocked = GetEnumAbbreviation(isLocked);
                     return $"{currentStateDeviceType} {currentStateIsLocked}";
@@ -245,8 +245,8 @@ namespace Client.ViewModel.Configuration
         /// </summary>
         private static bool IsPassCalcRequired(DeviceType deviceType, IsLocked isLocked)
         {
-            return deviceType.Equals(DeviceType.JPlus) &&
-                   isLocked.Equals(IsLocked.Locked);
+            return deviceType.Equals(DeviceType.GrayJBox) &&
+                   isLocked.Equals(IsLocked.Yes);
         }
 
         private void ProcessIndicatorViewModelData(IIndicatorViewModelData viewModelData)

@@ -64,7 +64,7 @@ namespace Client.ViewModel.Configuration
 
 		public Task<CommandResponse> FactoryResetAsync()
 		{
-			return this.m_configurationEngine.RequestTerminatedCommandAsync(CommandType.FixedResetConfiguration);
+			return this.m_configurationEngine.RequestTerminatedCommandAsync(CommandType.ResetConfiguration);
 		}
 
 		/// <summary>
@@ -123,7 +123,7 @@ namespace Client.ViewModel.Configuration
 		/// </summary>
 		private void DownloadAllCommandHandler()
 		{
-			this.RequestSaveCommandResponseToFile(CommandType.Retrieve_Config, TXT_FILE_EXTENSION, TXT_FILE_FILTER);
+			this.RequestSaveCommandResponseToFile(CommandType.DumpAll, TXT_FILE_EXTENSION, TXT_FILE_FILTER);
 		}
 
 		/// <summary>
@@ -132,7 +132,7 @@ namespace Client.ViewModel.Configuration
 		/// </summary>
 		private void DownloadCalibrationCommandHandler()
 		{
-			this.RequestSaveCommandResponseToFile(CommandType.Retrieve_Cal, CAL_FILE_EXTENSION, CAL_FILE_FILTER);
+			this.RequestSaveCommandResponseToFile(CommandType.DumpCalibration, CAL_FILE_EXTENSION, CAL_FILE_FILTER);
 		}
 
 		/// <summary>

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using Client.Model.Messages;
 using Client.Services.Application;
 using Client.Services.Api;
+using Core.Services.Settings;
 using Core.Windows.Wpf.ViewModels;
 using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Threading;
@@ -28,7 +29,7 @@ namespace Client.ViewModel.Configuration {
 
         private readonly IClientSettings m_clientSettings;
         private readonly IDialogServiceFactory m_dialogServiceFactory;
-        private readonly IServiceSettingsApiClient m_serviceSettingsApiClient;
+        private readonly IServiceSettings m_serviceSettingsApiClient;
         private RelayCommand m_refreshDataCommand;
         private TinyMessageSubscriptionToken m_requestRefreshUserModeMessageSubscriptionToken;
         private RelayCommand m_updateDeviceCommand;
@@ -39,7 +40,7 @@ namespace Client.ViewModel.Configuration {
         public UserModeViewModel(
             IDialogServiceFactory dialogServiceFactory
             , IClientSettings clientSettings
-            , IServiceSettingsApiClient serviceSettingsApiClient
+            , IServiceSettings serviceSettingsApiClient
             , ITinyMessengerHub messengerHub) {
             m_dialogServiceFactory = dialogServiceFactory;
             m_clientSettings = clientSettings;

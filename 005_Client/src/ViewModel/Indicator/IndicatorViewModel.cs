@@ -428,7 +428,7 @@ namespace Client.ViewModel.Indicator
         /// </summary>
         private static bool IsValidData(IIndicatorViewModelData indicatorViewModelData)
         {
-            return indicatorViewModelData.ForkliftMode != ForkliftMode.None;
+            return indicatorViewModelData.ForkliftMode != Core.Enums.ForkliftMode.Unparsable;
         }
 
         [Conditional("DEBUG")]

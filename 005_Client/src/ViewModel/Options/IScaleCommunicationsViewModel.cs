@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using System.IO.Ports;
-using Core.Common.Interface.Communications;
 using Core.Windows.Wpf.ViewModels;
 using GalaSoft.MvvmLight.CommandWpf;
 

@@ -1,4 +1,3 @@
-using Client.Model.Extensions;
 using Client.Model.Messages;
 using Client.Services.Application;
 using Core.Model.Settings;

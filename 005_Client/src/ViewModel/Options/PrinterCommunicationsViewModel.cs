@@ -13,6 +13,7 @@ namespace Client.ViewModel.Options
     using Client.Services.Application;
     using Core.Communications;
     using Core.Model.Settings;
+    using Core.Services.Settings;
     using Core.Windows.Wpf.ViewModels;
     using GalaSoft.MvvmLight.CommandWpf;
     using GalaSoft.MvvmLight.Threading;
@@ -34,7 +35,7 @@ namespace Client.ViewModel.Options
         private const string USER_ERROR_MESSAGE =
             "There was an error while transferring data to the server. Error has been logged.";
 
-        private const CommunicationMethods DEFAULT_COMMUNICATIONS_METHOD = CommunicationMethods.Rs232;
+        private const CommunicationMethods DEFAULT_COMMUNICATIONS_METHOD = CommunicationMethods.Serial;
 
         private const string DEFAULT_HOST = "127.0.0.1";
         private const int MIN_TCP_PORT = 0;
@@ -42,7 +43,7 @@ namespace Client.ViewModel.Options
 
         private readonly IDialogServiceFactory m_dialogServiceFactory;
         private readonly ISerialPortSettingsHelper m_serialPortSettingsHelper;
-        private readonly IServiceSettingsApiClient m_serviceSettingsApiClient;
+        private readonly IServiceSettings m_serviceSettingsApiClient;
         private readonly ITinyMessengerHub m_tinyMessengerHub;
 
         private TinyMessageSubscriptionToken m_subscriptionTokenRequestUpdateMessage;
@@ -53,7 +54,7 @@ namespace Client.ViewModel.Options
         public PrinterCommunicationsViewModel(ISerialPortSettingsHelper serialPortSettingsHelper,
             ITinyMessengerHub tinyMessengerHub,
             IDialogServiceFactory dialogServiceFactory,
-            IServiceSettingsApiClient serviceSettingsApiClient)
+            IServiceSettings serviceSettingsApiClient)
         {
             m_serialPortSettingsHelper = serialPortSettingsHelper;
             m_tinyMessengerHub = tinyMessengerHub;
@@ -354,8 +355,8 @@ namespace Client.ViewModel.Options
         private void UpdateComMethodStatus(CommunicationMethods value)
         {
             // A method other than TCP or RS-232 leaves both flags false.
-            IsTcpMethodSelected = value.Equals(CommunicationMethods.Tcp);
-            IsRs232MethodSelected = value.Equals(CommunicationMethods.Rs232);
+            IsTcpMethodSelected = value.Equals(CommunicationMethods.TCPIP);
+            IsRs232MethodSelected = value.Equals(CommunicationMethods.Serial);
         }
 
         private async Task UpdateServerAsync()

@@ -277,7 +277,7 @@ namespace Client.ViewModel.Options
 
             var communicationsData = new CommunicationSettingsData
             {
-                CommMethod = CommunicationMethods.Rs232,
+                CommMethod = CommunicationMethods.Serial,
                 CommPort = SelectedComPort,
                 BaudRate = SelectedBaudRate,
                 DataBits = SelectedDataBits,

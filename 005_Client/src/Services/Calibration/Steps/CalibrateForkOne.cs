@@ -1,4 +1,4 @@
-using Client.Enums;
+using Core.Enums;
 using Client.Model.Calibration;
 using Client.Services.Application;
 using Client.ViewModel.Calibration;
@@ -55,8 +55,8 @@ namespace Client.Services.Calibration.Steps
             // Blocks the calling thread until the device answers or the 6000 ms timeout runs out.
             CommandResponse commandResult = CommandDispatcher.EnqueueRequestAsync(new CommandRequest
             {
-                CommandType = CommandType.CAL_FORK_1_OPTIMIZATION_START,
-                CommandRequestType = CommandRequestType.Set,
+                CommandType = CommandType.CalibrateForkOne,
+                CommandRequestType = CommandRequestType.SetTerminatedCommand,
                 ResponseTimeout = TimeSpan.FromMilliseconds(6000.0)
             }).GetAwaiter().GetResult();
 

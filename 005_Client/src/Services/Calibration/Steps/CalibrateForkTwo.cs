@@ -1,4 +1,4 @@
-using Client.Enums;
+using Core.Enums;
 using Client.Model.Calibration;
 using Client.Services.Application;
 using Client.ViewModel.Calibration;
@@ -51,8 +51,8 @@ namespace Client.Services.Calibration.Steps
             // Calibrate weight reading on fork 2
             CommandResponse commandResult = CommandDispatcher.EnqueueRequestAsync(new CommandRequest
             {
-                CommandType = CommandType.CAL_FORK_2_OPTIMIZATION_START,
-                CommandRequestType = CommandRequestType.Set,
+                CommandType = CommandType.CalibrateForkTwo,
+                CommandRequestType = CommandRequestType.SetTerminatedCommand,
                 ResponseTimeout = TimeSpan.FromMilliseconds(6000.0)
             }).GetAwaiter().GetResult();
 
@@ -62,8 +62,8 @@ namespace Client.Services.Calibration.Steps
                 // already run, and a retry sends it again.
                 commandResult = CommandDispatcher.EnqueueRequestAsync(new CommandRequest
                 {
-                    CommandType = CommandType.CAL_TRIM_XACT,
-                    CommandRequestType = CommandRequestType.Set,
+                    CommandType = CommandType.Normalize,
+                    CommandRequestType = CommandRequestType.SetTerminatedCommand,
                     ResponseTimeout = TimeSpan.FromMilliseconds(6000.0)
                 }).GetAwaiter().GetResult();
 

@@ -1,4 +1,4 @@
-using Client.Enums;
+using Core.Enums;
 using Client.Model.Calibration;
 using Client.Services.Application;
 using Client.ViewModel.Calibration;
@@ -52,11 +52,11 @@ namespace Client.Services.Calibration.Steps
             }
 
             // Request count and enter weight for last linear point
-            string commandResult = CommandDispatcher.RequestCommandSetAsync(CommandType.CAL_POINT_5_SET_WEIGHT, inputData.LinearWeight.ToString()).GetAwaiter().GetResult();
+            string commandResult = CommandDispatcher.RequestCommandSetAsync(CommandType.LinearFiveWeight, inputData.LinearWeight.ToString()).GetAwaiter().GetResult();
 
             if (IsValidCommandResponse(commandResult))
             {
-                commandResult = CommandDispatcher.RequestCommandValueAsync(CommandType.CAL_POINT_5_COUNT).GetAwaiter().GetResult();
+                commandResult = CommandDispatcher.RequestCommandValueAsync(CommandType.LinearFiveCalibrate).GetAwaiter().GetResult();
 
                 if (IsValidCommandResponse(commandResult))
                 {
@@ -106,7 +106,7 @@ namespace Client.Services.Calibration.Steps
                 CalibrationViewModelData.LinearWeight = CalibrationViewModelData.LinearWeightFive;
                 CalibrationViewModelData.IsLinearWeightFiveActive = true;
 
-                double? cycles = GetLinearCounts(CommandType.CAL_POINT_5_GET_COUNT);
+                double? cycles = GetLinearCounts(CommandType.LinearFiveCounts);
                 // Skip is offered only when the device already holds a nonzero count for this
                 // point; a null count also counts as nonzero here and enables Skip.
                 if (!cycles.Equals(0.0))

@@ -1,4 +1,4 @@
-using Client.Enums;
+using Core.Enums;
 using Client.Model.Calibration;
 using Client.Services.Application;
 using Client.ViewModel.Calibration;
@@ -50,11 +50,11 @@ namespace Client.Services.Calibration.Steps
             }
 
             // Request count and enter weight for first linear point
-            string commandResult = CommandDispatcher.RequestCommandSetAsync(CommandType.CAL_POINT_1_SET_WEIGHT, inputData.LinearWeight.ToString()).GetAwaiter().GetResult();
+            string commandResult = CommandDispatcher.RequestCommandSetAsync(CommandType.LinearOneWeight, inputData.LinearWeight.ToString()).GetAwaiter().GetResult();
 
             if (IsValidCommandResponse(commandResult))
             {
-                commandResult = CommandDispatcher.RequestCommandValueAsync(CommandType.CAL_POINT_1_COUNT).GetAwaiter().GetResult();
+                commandResult = CommandDispatcher.RequestCommandValueAsync(CommandType.LinearOneCalibrate).GetAwaiter().GetResult();
 
                 if (IsValidCommandResponse(commandResult))
                 {
@@ -103,7 +103,7 @@ namespace Client.Services.Calibration.Steps
                 CalibrationViewModelData.LinearWeight = CalibrationViewModelData.LinearWeightOne;
                 CalibrationViewModelData.IsLinearWeightOneActive = true;
 
-                double? cycles = GetLinearCounts(CommandType.CAL_POINT_1_GET_COUNT);
+                double? cycles = GetLinearCounts(CommandType.LinearOneCounts);
                 // A count of zero means there is no stored reading for this point, so it can't be
                 // skipped. A null count is not equal to zero, so it enables Skip.
                 if (!cycles.Equals(0.0))

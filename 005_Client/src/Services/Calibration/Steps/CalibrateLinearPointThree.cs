@@ -1,4 +1,4 @@
-using Client.Enums;
+using Core.Enums;
 using Client.Model.Calibration;
 using Client.Services.Application;
 using Client.ViewModel.Calibration;
@@ -50,11 +50,11 @@ namespace Client.Services.Calibration.Steps
             }
 
             // Request count and enter weight for third linear point
-            string commandResult = CommandDispatcher.RequestCommandSetAsync(CommandType.CAL_POINT_3_SET_WEIGHT, inputData.LinearWeight.ToString()).GetAwaiter().GetResult();
+            string commandResult = CommandDispatcher.RequestCommandSetAsync(CommandType.LinearThreeWeight, inputData.LinearWeight.ToString()).GetAwaiter().GetResult();
 
             if (IsValidCommandResponse(commandResult))
             {
-                commandResult = CommandDispatcher.RequestCommandValueAsync(CommandType.CAL_POINT_3_COUNT).GetAwaiter().GetResult();
+                commandResult = CommandDispatcher.RequestCommandValueAsync(CommandType.LinearThreeCalibrate).GetAwaiter().GetResult();
 
                 if (IsValidCommandResponse(commandResult))
                 {
@@ -104,7 +104,7 @@ namespace Client.Services.Calibration.Steps
 
                 // Skip is enabled only when the device reports a count other than zero for point
                 // 3; a null count also enables it.
-                double? cycles = GetLinearCounts(CommandType.CAL_POINT_3_GET_COUNT);
+                double? cycles = GetLinearCounts(CommandType.LinearThreeCounts);
                 if (!cycles.Equals(0.0))
                 {
                     CalibrationViewModelData.CanProcessSkip = true;

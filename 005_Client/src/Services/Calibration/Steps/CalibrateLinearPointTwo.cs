@@ -1,4 +1,4 @@
-using Client.Enums;
+using Core.Enums;
 using Client.Model.Calibration;
 using Client.Services.Application;
 using Client.ViewModel.Calibration;
@@ -49,11 +49,11 @@ namespace Client.Services.Calibration.Steps
             }
 
             // Request count and enter weight for second linear point
-            string commandResult = CommandDispatcher.RequestCommandSetAsync(CommandType.CAL_POINT_2_SET_WEIGHT, inputData.LinearWeight.ToString()).GetAwaiter().GetResult();
+            string commandResult = CommandDispatcher.RequestCommandSetAsync(CommandType.LinearTwoWeight, inputData.LinearWeight.ToString()).GetAwaiter().GetResult();
 
             if (IsValidCommandResponse(commandResult))
             {
-                commandResult = CommandDispatcher.RequestCommandValueAsync(CommandType.CAL_POINT_2_COUNT).GetAwaiter().GetResult();
+                commandResult = CommandDispatcher.RequestCommandValueAsync(CommandType.LinearTwoCalibrate).GetAwaiter().GetResult();
 
                 if (IsValidCommandResponse(commandResult))
                 {
@@ -103,7 +103,7 @@ namespace Client.Services.Calibration.Steps
 
                 // A zero count hides Skip, because without a stored reading this point must be
                 // measured. A null count enables Skip.
-                double? cycles = GetLinearCounts(CommandType.CAL_POINT_2_GET_COUNT);
+                double? cycles = GetLinearCounts(CommandType.LinearTwoCounts);
                 if (!cycles.Equals(0.0))
                 {
                     CalibrationViewModelData.CanProcessSkip = true;

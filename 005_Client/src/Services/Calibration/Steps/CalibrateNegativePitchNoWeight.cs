@@ -1,4 +1,4 @@
-using Client.Enums;
+using Core.Enums;
 using Client.Model.Calibration;
 using Client.Services.Application;
 using Client.ViewModel.Calibration;
@@ -48,7 +48,7 @@ namespace Client.Services.Calibration.Steps
             }
 
             // Calibrate pitch negative
-            string commandResult = CommandDispatcher.RequestCommandValueAsync(CommandType.CAL_PITCH_NEG).GetAwaiter().GetResult();
+            string commandResult = CommandDispatcher.RequestCommandValueAsync(CommandType.CalibratePitchBackwardNoWeight).GetAwaiter().GetResult();
 
             if (IsValidCommandResponse(commandResult))
             {

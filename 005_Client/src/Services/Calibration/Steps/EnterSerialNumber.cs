@@ -44,7 +44,7 @@ namespace Client.Services.Calibration.Steps
         {
             var serialNumber = inputData.SerialNumber;
             // The serial number is sent as text; a failed response leaves the step unchanged.
-            var commandResponse = CommandDispatcher.RequestCommandSetAsync(CommandType.SetSerialNumber, serialNumber.ToString()).GetAwaiter().GetResult();
+            var commandResponse = CommandDispatcher.RequestCommandSetAsync(CommandType.SerialNumber, serialNumber.ToString()).GetAwaiter().GetResult();
 
             if (!IsValidCommandResponse(commandResponse))
             {

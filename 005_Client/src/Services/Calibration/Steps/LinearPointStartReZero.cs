@@ -71,7 +71,7 @@ namespace Client.Services.Calibration.Steps
 
             // The async call is blocked on synchronously, so this method returns only after the
             // device has answered.
-            var commandResponse = CommandDispatcher.RequestCommandValueAsync(CommandType.GetEndOfCalibration).GetAwaiter().GetResult();
+            var commandResponse = CommandDispatcher.RequestCommandValueAsync(CommandType.PitchErrorDone).GetAwaiter().GetResult();
 
             if (!IsValidCommandResponse(commandResponse))
             {
@@ -80,7 +80,7 @@ namespace Client.Services.Calibration.Steps
 
             // The zero is taken only after end of calibration was accepted; weigh point one is
             // reached only if the zero also succeeds.
-            commandResponse = CommandDispatcher.RequestCommandValueAsync(CommandType.DoNormalZeroCalibration).GetAwaiter().GetResult();
+            commandResponse = CommandDispatcher.RequestCommandValueAsync(CommandType.ReZero).GetAwaiter().GetResult();
 
             if (IsValidCommandResponse(commandResponse))
             {

@@ -52,7 +52,7 @@ namespace Client.Services.Calibration.Steps
 
             // This call blocks until the device answers; a failed response stops here with no
             // transition.
-            var commandResponse = CommandDispatcher.RequestCommandValueAsync(Core.Model.CommandType.DoNormalZeroCalibration).GetAwaiter().GetResult();
+            var commandResponse = CommandDispatcher.RequestCommandValueAsync(Core.Model.CommandType.ReZero).GetAwaiter().GetResult();
 
             if (!IsValidCommandResponse(commandResponse))
             {
@@ -61,9 +61,9 @@ namespace Client.Services.Calibration.Steps
 
             // Only the three-series device type records its normal zero values; every other type
             // goes straight on to scale verification.
-            var nextStepType = CalibrationEngine.GetDeviceType().Equals(DeviceType.DeviceTypeThreeSeriesGartavex)
-                ? StepType.RecordNormalZeroCalibrationValues
-                : StepType.VerifyScale;
+            var nextStepType = CalibrationEngine.GetDeviceType().Equals(DeviceType.GrayJBox)
+                ? StepType.CalibratePositivePitchNoWeight
+                : StepType.EndOfRedJBoxTwoPointCalibration;
 
             StepTransition(nextStepType, this);
         }

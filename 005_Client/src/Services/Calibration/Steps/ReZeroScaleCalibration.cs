@@ -62,7 +62,7 @@ namespace Client.Services.Calibration.Steps
 
             // The zero is requested only once both angles are within ±0.4; a failed response keeps
             // the step in place.
-            var commandResponse = CommandDispatcher.RequestCommandValueAsync(Core.Model.CommandType.DoNormalZeroCalibration).GetAwaiter().GetResult();
+            var commandResponse = CommandDispatcher.RequestCommandValueAsync(Core.Model.CommandType.ReZero).GetAwaiter().GetResult();
 
             if (!IsValidCommandResponse(commandResponse))
             {

@@ -61,12 +61,12 @@ namespace Client.Services.Calibration.Steps
 
             // The weight is sent as text produced by ToString, not through ConvertDouble as in the
             // zero step.
-            var commandResponse = this.CommandDispatcher.RequestCommandSetAsync(CommandType.SetLinearTestWeight, inputData.LinearWeight.ToString()).GetAwaiter().GetResult();
+            var commandResponse = this.CommandDispatcher.RequestCommandSetAsync(CommandType.LinearFourWeight, inputData.LinearWeight.ToString()).GetAwaiter().GetResult();
             if (IsValidCommandResponse(commandResponse))
             {
                 // A point is recorded only after the weight write succeeds, so a failed write
                 // never records a point.
-                commandResponse = this.CommandDispatcher.RequestCommandValueAsync(CommandType.RecordLinearPoint).GetAwaiter().GetResult();
+                commandResponse = this.CommandDispatcher.RequestCommandValueAsync(CommandType.LinearFourCalibrate).GetAwaiter().GetResult();
                 if (IsValidCommandResponse(commandResponse))
                 {
                     this.StepTransition(StepType.CalibrateLinearPointFive, this);
@@ -114,7 +114,7 @@ namespace Client.Services.Calibration.Steps
                 this.CalibrationViewModelData.IsLinearWeightFourActive = true;
 
                 // A count of exactly 0 means no point has been recorded yet, so Skip stays off.
-                if (!this.GetLinearCounts(CommandType.GetLinearPointFourCount).Equals(0d))
+                if (!this.GetLinearCounts(CommandType.LinearFourCounts).Equals(0d))
                 {
                     this.CalibrationViewModelData.CanProcessSkip = true;
                 }

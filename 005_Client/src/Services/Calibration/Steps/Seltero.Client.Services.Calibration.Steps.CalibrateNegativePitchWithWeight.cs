@@ -60,7 +60,7 @@ namespace Client.Services.Calibration.Steps
 
             // Blocks the calling thread until the scale answers; no transition happens unless the
             // response is valid.
-            var commandResponse = this.CommandDispatcher.RequestCommandValueAsync(CommandType.GetJCalibNegativePitchAccept).GetAwaiter().GetResult();
+            var commandResponse = this.CommandDispatcher.RequestCommandValueAsync(CommandType.CalibratePitchBackwardWithWeight).GetAwaiter().GetResult();
             if (IsValidCommandResponse(commandResponse))
             {
                 this.StepTransition(StepType.EndOfTwoPointCalibration, this);

@@ -54,7 +54,7 @@ namespace Client.Services.Calibration.Steps
             }
 
             // The call is synchronous, so the wizard waits here until the scale replies.
-            var commandResponse = this.CommandDispatcher.RequestCommandValueAsync(CommandType.GetJCalibPitchLowAccept).GetAwaiter().GetResult();
+            var commandResponse = this.CommandDispatcher.RequestCommandValueAsync(CommandType.CalibratePitchForwardNoWeight).GetAwaiter().GetResult();
             if (IsValidCommandResponse(commandResponse))
             {
                 this.StepTransition(StepType.CalibrateNegativePitchNoWeight, this);

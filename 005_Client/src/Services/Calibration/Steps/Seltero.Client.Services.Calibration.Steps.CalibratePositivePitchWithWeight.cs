@@ -55,7 +55,7 @@ namespace Client.Services.Calibration.Steps
             }
 
             // Blocks until the scale replies; an invalid reply leaves the wizard on this step.
-            var commandResponse = this.CommandDispatcher.RequestCommandValueAsync(CommandType.GetJCalibPitchAccept).GetAwaiter().GetResult();
+            var commandResponse = this.CommandDispatcher.RequestCommandValueAsync(CommandType.CalibratePitchForwardWithWeight).GetAwaiter().GetResult();
             if (IsValidCommandResponse(commandResponse))
             {
                 this.StepTransition(StepType.CalibrateNegativePitchWithWeight, this);

@@ -61,7 +61,7 @@ namespace Client.Services.Calibration.Steps
             {
                 // The span must be stored before zeroing; if this write fails, the zero command is
                 // never sent.
-                var commandResponse = this.CommandDispatcher.RequestCommandSetAsync(CommandType.SetSpanCalWeight, ConvertDouble(inputData.SpanWeight.Value)).GetAwaiter().GetResult();
+                var commandResponse = this.CommandDispatcher.RequestCommandSetAsync(CommandType.SpanWeight, ConvertDouble(inputData.SpanWeight.Value)).GetAwaiter().GetResult();
                 if (IsValidCommandResponse(commandResponse))
                 {
                     // The zero command goes as an immediate request with a 6000 ms timeout, so the
@@ -69,8 +69,8 @@ namespace Client.Services.Calibration.Steps
                     // failed.
                     var request = new CommandRequest
                     {
-                        CommandType = CommandType.ZeroFork,
-                        CommandRequestType = CommandRequestType.Immediate,
+                        CommandType = CommandType.CalibrateZero,
+                        CommandRequestType = CommandRequestType.GetTerminatedCommand,
                         ResponseTimeout = new System.TimeSpan(0, 0, 0, 0, 6000),
                     };
 

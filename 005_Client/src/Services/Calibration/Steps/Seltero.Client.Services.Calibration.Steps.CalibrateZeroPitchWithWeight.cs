@@ -53,7 +53,7 @@ namespace Client.Services.Calibration.Steps
             }
 
             // Synchronous request; the wizard stays on this step unless the reply is valid.
-            var commandResponse = this.CommandDispatcher.RequestCommandValueAsync(CommandType.GetJCalibZeroPitchAccept).GetAwaiter().GetResult();
+            var commandResponse = this.CommandDispatcher.RequestCommandValueAsync(CommandType.CalibrateWeightZeroAngle).GetAwaiter().GetResult();
             if (IsValidCommandResponse(commandResponse))
             {
                 this.StepTransition(StepType.CalibratePositivePitchWithWeight, this);

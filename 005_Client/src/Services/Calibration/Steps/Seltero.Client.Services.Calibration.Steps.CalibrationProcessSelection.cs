@@ -47,16 +47,16 @@ namespace Client.Services.Calibration.Steps
         /// </summary>
         private bool CanEnableLinearPoint()
         {
-            if (CalibrationEngine.GetDeviceType() == DeviceType.RedJboxTwoPointAndLinear)
+            if (CalibrationEngine.GetDeviceType() == DeviceType.RedJBox)
             {
                 // LC1 is read first; if it fails, LC2 is never queried.
-                var trimCommand = this.CommandDispatcher.RequestValueAsync(CommandType.GetLC1Trim).GetAwaiter().GetResult();
+                var trimCommand = this.CommandDispatcher.RequestValueAsync(CommandType.Lc1Trim).GetAwaiter().GetResult();
                 if (!IsOkCommandResponse(trimCommand.CommandResponseType))
                 {
                     return false;
                 }
 
-                trimCommand = this.CommandDispatcher.RequestValueAsync(CommandType.GetLC2Trim).GetAwaiter().GetResult();
+                trimCommand = this.CommandDispatcher.RequestValueAsync(CommandType.Lc2Trim).GetAwaiter().GetResult();
                 return IsOkCommandResponse(trimCommand.CommandResponseType);
             }
             return false;

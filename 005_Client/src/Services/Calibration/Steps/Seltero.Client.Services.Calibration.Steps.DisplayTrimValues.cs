@@ -57,8 +57,8 @@ namespace Client.Services.Calibration.Steps
             // built.
             this.CalibrationViewModelData = new CalibrationViewModelData
             {
-                Lc1Trim = GetTrimValue(CommandType.GetTrimLc1),
-                Lc2Trim = GetTrimValue(CommandType.GetTrimLc2),
+                Lc1Trim = GetTrimValue(CommandType.Lc1Trim),
+                Lc2Trim = GetTrimValue(CommandType.Lc2Trim),
                 Lc1TrimValidate = true,
                 Lc2TrimValidate = true,
                 CanProcessPrevious = false,

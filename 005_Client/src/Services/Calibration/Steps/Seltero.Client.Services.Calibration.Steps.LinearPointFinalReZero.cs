@@ -53,7 +53,7 @@ namespace Client.Services.Calibration.Steps
             }
 
             // Synchronous call; the wizard waits here for the scale's reply.
-            var commandResponse = this.CommandDispatcher.RequestCommandValueAsync(CommandType.GetLinearPointZeroAccept).GetAwaiter().GetResult();
+            var commandResponse = this.CommandDispatcher.RequestCommandValueAsync(CommandType.ReZero).GetAwaiter().GetResult();
             if (IsValidCommandResponse(commandResponse))
             {
                 this.StepTransition(StepType.EndOfLinearPointCalibration, this);

@@ -29,7 +29,7 @@ namespace Client.Services.Calibration.Steps
         {
             // The user's input is ignored here; only the device's response decides whether the
             // step moves on to zero calibration.
-            var commandResponse = CommandDispatcher.RequestCommandValueAsync(CommandType.DoPitchRollCalibration).GetAwaiter().GetResult();
+            var commandResponse = CommandDispatcher.RequestCommandValueAsync(CommandType.AngleZero).GetAwaiter().GetResult();
 
             if (!IsValidCommandResponse(commandResponse))
             {
