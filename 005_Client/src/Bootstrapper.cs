@@ -29,17 +29,22 @@ using Core.Model.Settings;
 using Core.Parsers;
 using Core.Services.Api;
 using Core.Services.Indicator;
+using Core.Services.Mode;
 using Core.Settings;
 using Core.Services.Settings;
 using Core.Support.Security;
 using Core.UnityContrib;
 using Core.Windows.Wpf.Services;
+using AssemblyAdapter = EVTADOR.Common.AssemblyAdapter;
+using DateTimeAdapter = EVTADOR.Common.DateTimeAdapter;
+using StreamWriterBuilder = EVTADOR.Common.StreamWriterBuilder;
 using GalaSoft.MvvmLight.Messaging;
 using log4net;
 using CommonServiceLocator;
 using Unity;
 using Unity.Injection;
 using Unity.Lifetime;
+using Unity.ServiceLocation;
 using Microsoft.Practices.Unity.InterceptionExtension;
 using TinyMessenger;
 
@@ -64,6 +69,11 @@ namespace Client
         /// IDateTime from the container.
         /// </summary>
         private const decimal REFRESH_RATE_SMOOTHING = 0.7M;
+        /// <summary>
+        /// The DataLogManager hands on the newest snapshot at the rate SnapshotService polls, and
+        /// starts logging at once.
+        /// </summary>
+        private const double DATA_LOGGING_RATE_HZ = 1000d / 60d;
 
         /// <summary>
         /// Disposes the container and with it the instances it owns as singletons. Initialize must
@@ -89,12 +99,13 @@ namespace Client
 
             return new UnityServiceLocator(m_container);
         }
-        private static void InitAutoMapper()
+        private static IMapper InitAutoMapper()
         {
-            Mapper.CreateMap<CommandRequest,ClientCommandRequest>();
+            var configuration = new MapperConfiguration(cfg => cfg.CreateMap<CommandRequest,ClientCommandRequest>());
             // Checks every mapping at start-up, so a ClientCommandRequest member with no source
             // makes InitializeContainer fail at once instead of when a command is first mapped.
-            Mapper.AssertConfigurationIsValid();
+            configuration.AssertConfigurationIsValid();
+            return configuration.CreateMapper();
         }
 
         /// <summary>
@@ -127,12 +138,12 @@ namespace Client
                     .RegisterType<IEnumEvaluatorFactory, EnumEvaluatorFactory>( new TransientLifetimeManager())
                     .RegisterType<ICliArgsService, CliArgsService>( new ContainerControlledLifetimeManager())
                     .RegisterInstance(Messenger.Default);
-                InitAutoMapper();
-                // Mapper.Engine is registered here, so InitAutoMapper must run first; the
+                var mapper = InitAutoMapper();
+                // The mapper is registered here, so InitAutoMapper must run first; the
                 // CommandRequest to ClientCommandRequest map has to exist before anything resolved
                 // from the container asks for it.
                 container
-                    .RegisterInstance(Mapper.Engine)
+                    .RegisterInstance(mapper)
                     .RegisterType<ITinyMessengerHub, TinyMessengerHub>( new ContainerControlledLifetimeManager())
                     .RegisterType<ICollectionFactory, CollectionFactory>( new TransientLifetimeManager())
                     .RegisterType<ICommandDispatcher, CommandDispatcherProxy>(new ContainerControlledLifetimeManager())
@@ -146,9 +157,7 @@ namespace Client
                     .RegisterType<IAvailableSerialPorts, SerialPortsApiClient>( new TransientLifetimeManager())
                     .RegisterType<IPrintTicketApiClient, PrintTicketApiClient>( new TransientLifetimeManager())
                     .RegisterType<IRefreshIndicatorDataApiClient, RefreshIndicatorDataApiClient>( new TransientLifetimeManager())
-                    .RegisterType<IndicatorWindow>( new TransientLifetimeManager())
                     .RegisterType<IIndicatorViewModel, IndicatorViewModel>( new TransientLifetimeManager())
-                    .RegisterType<MiniIndicatorWindow>( new TransientLifetimeManager())
                     .RegisterType<IMiniIndicatorViewModel, MiniIndicatorViewModel>( new ContainerControlledLifetimeManager())
 
                     .RegisterType<ICalibrationViewModel, CalibrationViewModel>( new TransientLifetimeManager())
@@ -161,24 +170,14 @@ namespace Client
                     
                     .RegisterType<IJBoxTypeViewModel, JBoxTypeViewModel>( new TransientLifetimeManager())
 
-                    .RegisterType<ScaleCommunicationsControl>( new TransientLifetimeManager())
-                    .RegisterType<Func<ScaleCommunicationsControl>>( new TransientLifetimeManager())
-
                     .RegisterType<IScaleCommunicationsViewModel, ScaleCommunicationsViewModel>( new TransientLifetimeManager())
 
-                    .RegisterType<PrinterCommunicationsControl>( new TransientLifetimeManager())
-                    .RegisterType<Func<PrinterCommunicationsControl>>( new TransientLifetimeManager())
-
                     .RegisterType<IPrinterCommunicationsViewModel, PrinterCommunicationsViewModel>( new TransientLifetimeManager())
-
-                    .RegisterType<MiniIndicatorSettingsControl>( new TransientLifetimeManager())
-                    .RegisterType<Func<MiniIndicatorSettingsControl>>( new TransientLifetimeManager())
 
                     .RegisterType<IMiniIndicatorSettingsViewModel, MiniIndicatorSettingsViewModel>( new TransientLifetimeManager())
 
                     .RegisterType<ISerialPortSettingsHelper, SerialPortSettingsHelper>( new TransientLifetimeManager())
 
-                    .RegisterType<MenuControl>( new TransientLifetimeManager())
                     .RegisterType<MenuViewModel>( new TransientLifetimeManager())
                     .RegisterType<IFlyoutService, FlyoutService>( new ContainerControlledLifetimeManager())
                     .RegisterType<IPersistSettings, XmlSettings>("ScaleConnectionPersistSettings", new ContainerControlledLifetimeManager()
@@ -220,11 +219,15 @@ namespace Client
                     .RegisterType<IDataLogFileWriter, DataLogFileWriter>( new TransientLifetimeManager(),
                         new InjectionConstructor(new ResolvedParameter<ILog>(), new ResolvedParameter<ITinyMessengerHub>(), new ResolvedParameter<IDateTime>(), 
                             new ResolvedParameter<IFileSystem>(), new ResolvedParameter<IStreamWriterBuilder>(), DEFAULT_FILE_PATH,  DEFAULT_FILE_NAME_PREFIX))
+                    .RegisterType<IDataLogManager, DataLogManager>( new TransientLifetimeManager(),
+                        new InjectionConstructor(new ResolvedParameter<ILog>(), new ResolvedParameter<ITinyMessengerHub>(), new ResolvedParameter<IActionRepeater>(),
+                            new ResolvedParameter<ICollectionFactory>(), new ResolvedParameter<IDateTime>(), DATA_LOGGING_RATE_HZ, true))
                     .RegisterInstance<IFileSystem>(new FileSystem())
                     .RegisterInstance(container.Resolve<IDataLogFileWriter>())
                     .RegisterInstance(container.Resolve<IWeighmentLogger>())
                     .RegisterInstance(container.Resolve<IDataLogManager>())
                     .Resolve<IMiniIndicatorViewModel>();
+                RegisterViews(container);
             }
             catch (Exception )
             {
@@ -237,8 +240,26 @@ namespace Client
         }
 
         /// <summary>
+        /// The WPF windows and controls, registered last in a method of their own, so that the
+        /// rest of the container can be built where WPF cannot be loaded.
+        /// </summary>
+        private static void RegisterViews(IUnityContainer container)
+        {
+            container
+                    .RegisterType<IndicatorWindow>( new TransientLifetimeManager())
+                    .RegisterType<MiniIndicatorWindow>( new TransientLifetimeManager())
+                    .RegisterType<ScaleCommunicationsControl>( new TransientLifetimeManager())
+                    .RegisterType<Func<ScaleCommunicationsControl>>( new TransientLifetimeManager())
+                    .RegisterType<PrinterCommunicationsControl>( new TransientLifetimeManager())
+                    .RegisterType<Func<PrinterCommunicationsControl>>( new TransientLifetimeManager())
+                    .RegisterType<MiniIndicatorSettingsControl>( new TransientLifetimeManager())
+                    .RegisterType<Func<MiniIndicatorSettingsControl>>( new TransientLifetimeManager())
+                    .RegisterType<MenuControl>( new TransientLifetimeManager());
+        }
+
+        /// <summary>
         /// Builds the predicate for the snapshot threshold detector. A snapshot counts only when
-        /// its CaptureMode is ProgramDownload or ProgramVerification; every other mode gives false.
+        /// its CaptureMode is InMotionWeight or AcquiredWeight; every other mode gives false.
         /// </summary>
         private static Func<IClsmSnapshot, bool> ThresholdDetectFunc()
         {
