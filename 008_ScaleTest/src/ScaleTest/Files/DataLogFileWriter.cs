@@ -3,6 +3,7 @@ namespace ScaleTest.Files
     using System ;
     using System.IO ;
     using System.IO.Abstractions ;
+    using Client.Files ;
     using Client.Model.Messages ;
     using Common ;
     using log4net ;
