@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using ApiService;
 using CommonServiceLocator;
+using Core.Common;
 using Core.Model;
 using Core.Services.Indicator;
 using ScaleTest;
@@ -80,6 +81,8 @@ namespace Tests.ScaleTest
             var modeRequester = m_service.Locator.GetInstance<IModeRequester>();
 
             Assert.IsType<DiagnosticEngine>(m_service.Locator.GetInstance<IDiagnosticEngine>());
+            // The last registration: none before it threw.
+            Assert.NotNull(m_service.Locator.GetInstance<IThresholdTransitionDetector<IClsmSnapshot>>());
             Assert.Equal("Default", (await modeRequester.GetModeAsync()).Item2);
         }
 
