@@ -96,8 +96,7 @@ namespace Core.Communications
 
         protected static class NativeMethods
         {
-            [DllImport("winmm.dll")]
-            public static extern int timeGetTime();
+            public static int timeGetTime() => Environment.TickCount;
         }
 
         public static string PrepareOutgoingCommand(string command)

@@ -66,8 +66,7 @@ namespace Core.Communications
 
 		protected static class NativeMethods
 		{
-			[DllImport("winmm.dll", EntryPoint = "timeGetTime")]
-			public static extern int timeGetTime();
+			public static int timeGetTime() => Environment.TickCount;
 		}
 
 		#endregion

@@ -434,6 +434,12 @@ namespace Core.IO.Drivers.ClsIM
                 },
                 new EdpCommandInfo
                 {
+                    CommandString = "KPRINT",
+                    CommandType = CommandType.KPrint,
+                    ResponseTimeout = TimeSpan.FromMilliseconds(2000)
+                },
+                new EdpCommandInfo
+                {
                     CommandString = "S",
                     CommandType = CommandType.StreamFrame,
                     ResponseTimeout = TimeSpan.FromMilliseconds(2000)
