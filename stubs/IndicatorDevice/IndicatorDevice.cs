@@ -49,6 +49,8 @@ namespace IndicatorDevice
 
         public int PrintCount;
 
+        public ConcurrentQueue<string> Received { get; } = new ConcurrentQueue<string>();
+
         public int Port => ((IPEndPoint)m_listener.LocalEndpoint).Port;
 
         public static void Main(string[] args)
@@ -64,6 +66,7 @@ namespace IndicatorDevice
 
         public string Answer(string line)
         {
+            Received.Enqueue(line);
             if (line == "S") return BuildFrame();
             var parts = line.Split(new[] { '=' }, 2);
             var name = parts[0].ToUpperInvariant();
