@@ -1,0 +1,51 @@
+using System;
+using System.IO;
+using Core.Files;
+using Core.Model.Settings;
+using Core.Settings;
+using Xunit;
+
+namespace Tests.Core
+{
+    public class SettingsTests
+    {
+        private static string TempFolder() => Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+
+        // L8: a saved setting is read back; a main file changed behind the checksum's back, or no
+        // longer readable, gives way to the backup.
+        [Fact]
+        public void XmlSettings_SavesAndRecoversFromBackup()
+        {
+            var file = Path.Combine(TempFolder(), "settings.xml");
+            var settings = new XmlSettings("Tests", file);
+            settings.SaveSetting("Section", "Key", "saved");
+            settings.WriteBackupAndChecksum();
+            Assert.Equal("saved", new XmlSettings("Tests", file).GetSetting("Section", "Key", "default"));
+
+            File.WriteAllText(file, File.ReadAllText(file).Replace("saved", "tampered"));
+            Assert.Equal("saved", new XmlSettings("Tests", file).GetSetting("Section", "Key", "default"));
+
+            File.WriteAllText(file, "<ApplicationSettings><Section");
+            Assert.Equal("saved", new XmlSettings("Tests", file).GetSetting("Section", "Key", "default"));
+        }
+
+        // L8: a missing JSON file is created with the default; a written value is read back; an
+        // unreadable file gives the default and the error.
+        [Fact]
+        public void JsonFilePersistence_WritesReadsAndFallsBack()
+        {
+            var folder = TempFolder();
+            var persistence = new JsonFilePersistence<ClientSettingsData>(Indicator.Log, new FileHelper(), folder, "client.json",
+                new ClientSettingsData {CurrentUserModeId = "default"});
+
+            Assert.Equal((null, "default"), (persistence.Read().Item1, persistence.Read().Item2.CurrentUserModeId));
+            Assert.Equal("", persistence.Write(new ClientSettingsData {CurrentUserModeId = "user"}));
+            Assert.Equal("user", persistence.Read().Item2.CurrentUserModeId);
+
+            File.WriteAllText(Path.Combine(folder, "client.json"), "{ broken");
+            var (error, value) = persistence.Read();
+            Assert.NotNull(error);
+            Assert.Equal("default", value.CurrentUserModeId);
+        }
+    }
+}
