@@ -32,6 +32,12 @@ namespace Tests.Core
     {
         public static readonly ILog Log = LogManager.GetLogger(typeof(Indicator));
 
+        static Indicator()
+        {
+            // Core's repeaters and dispatcher requests each hold a pool thread while they wait.
+            ThreadPool.SetMinThreads(64, 64);
+        }
+
         public Indicator() : this(null)
         {
         }
