@@ -57,8 +57,8 @@ namespace IndicatorDevice
         {
             using (var device = new IndicatorDevice(args.Length > 0 ? int.Parse(args[0]) : 10001))
             {
-                Console.WriteLine($"Indicator stand-in on 127.0.0.1:{device.Port}; Enter stops it.");
-                Console.ReadLine();
+                Console.WriteLine($"Indicator stand-in on 127.0.0.1:{device.Port}; Ctrl+C stops it.");
+                Thread.Sleep(Timeout.Infinite);
             }
         }
 
