@@ -1,28 +1,18 @@
 using System;
 using System.IO;
 using System.Threading;
-using System.Threading.Tasks;
-using Common;
 using Core.Common;
 using Core.Communications;
 using Core.IO;
 using Core.IO.Drivers.ClsIM;
 using Core.Settings;
+using EVTADOR.Common;
 using log4net;
 using TinyMessenger;
 using Xunit;
 
 namespace Tests.Core
 {
-    /// <summary>The system clock and delay that the programs' containers hand to ActionRepeater.</summary>
-    public sealed class Clock : IDateTime, ITaskDelay
-    {
-        public DateTime Now => DateTime.Now;
-        public DateTime UtcNow => DateTime.UtcNow;
-        public DateTime Today => DateTime.Today;
-        public Task Delay(TimeSpan delay, CancellationToken token) => Task.Delay(delay, token);
-    }
-
     /// <summary>
     /// The stand-in indicator and Core's command pipeline joined to it as a program joins them:
     /// saved TCP settings -> CommunicationsFactory -> IndicatorCommunicationsAdapter -> Endpoint
@@ -60,7 +50,7 @@ namespace Tests.Core
         public IndicatorCommunicationsAdapter Adapter { get; }
         public CommandDispatcher Dispatcher { get; }
 
-        public static ActionRepeater Repeater() => new ActionRepeater(new Clock(), new Clock());
+        public static ActionRepeater Repeater() => new ActionRepeater(new DateTimeAdapter(), new TaskDelayAdapter());
 
         public static Observer<T> ObserverOf<T>(Observable<T> observable) => new Observer<T>(observable, new CollectionFactory());
 

@@ -14,6 +14,7 @@ using Core.Parsers;
 using Core.Parsers.TokenHandlers;
 using Core.Services.Indicator;
 using Core.Services.Mode;
+using EVTADOR.Common;
 using EVTADOR.Logging.log4net;
 using Xunit;
 
@@ -48,7 +49,7 @@ namespace Tests.Core
                 var published = new BlockingCollection<ClsmSnapshot>();
                 indicator.Hub.Subscribe<CommandSnapshotMessage<ClsmSnapshot>>(m => published.Add(m.CommandSnapshot));
                 new StreamFrameEngine<ClsmSnapshot>(indicator.Dispatcher, ProcessorFactory(indicator, snapshots), indicator.Hub,
-                    Indicator.Repeater(), snapshots, new Clock());
+                    Indicator.Repeater(), snapshots, new DateTimeAdapter());
 
                 indicator.Hub.Publish(new RequestStartStreamFrameEngineMessage());
                 var snapshot = observer.TakeNext();
@@ -73,7 +74,7 @@ namespace Tests.Core
                 var frames = new Observable<StreamFrameData>();
                 var snapshots = new Observable<ClsmSnapshot>();
                 var observer = Indicator.ObserverOf(snapshots);
-                var multiFormat = new MultiFormatStreamFrameEngine<ClsmSnapshot>(new Log4NetAdapter(Indicator.Log), new Clock(),
+                var multiFormat = new MultiFormatStreamFrameEngine<ClsmSnapshot>(new Log4NetAdapter(Indicator.Log), new DateTimeAdapter(),
                     Indicator.Repeater(), Indicator.ObserverOf(frames),
                     new MultiCommandProcessor<ClsmSnapshot>(Indicator.Log, ProcessorFactory(indicator, snapshots)), snapshots);
                 var interceptor = new StreamFrameRequestInterceptor(Indicator.ObserverOf(frames), indicator.Dispatcher);
@@ -100,7 +101,7 @@ namespace Tests.Core
                 var frames = new Observable<StreamFrameData>();
                 var snapshots = new Observable<ClsmSnapshot>();
                 var observer = Indicator.ObserverOf(snapshots);
-                var multiFormat = new MultiFormatStreamFrameEngine<ClsmSnapshot>(new Log4NetAdapter(Indicator.Log), new Clock(),
+                var multiFormat = new MultiFormatStreamFrameEngine<ClsmSnapshot>(new Log4NetAdapter(Indicator.Log), new DateTimeAdapter(),
                     Indicator.Repeater(), Indicator.ObserverOf(frames),
                     new MultiCommandProcessor<ClsmSnapshot>(Indicator.Log, ProcessorFactory(indicator, snapshots)), snapshots);
                 frames.Notify(new StreamFrameData {CommandResponse = new CommandResponse {ProcessedResponse = "garbage"}});
