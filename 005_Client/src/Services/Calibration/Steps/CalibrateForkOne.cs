@@ -56,7 +56,7 @@ namespace Client.Services.Calibration.Steps
             CommandResponse commandResult = CommandDispatcher.EnqueueRequestAsync(new CommandRequest
             {
                 CommandType = CommandType.CalibrateForkOne,
-                CommandRequestType = CommandRequestType.SetTerminatedCommand,
+                CommandRequestType = CommandRequestType.GetTerminatedCommand,
                 ResponseTimeout = TimeSpan.FromMilliseconds(6000.0)
             }).GetAwaiter().GetResult();
 

@@ -52,7 +52,7 @@ namespace Client.Services.Calibration.Steps
             CommandResponse commandResult = CommandDispatcher.EnqueueRequestAsync(new CommandRequest
             {
                 CommandType = CommandType.CalibrateForkTwo,
-                CommandRequestType = CommandRequestType.SetTerminatedCommand,
+                CommandRequestType = CommandRequestType.GetTerminatedCommand,
                 ResponseTimeout = TimeSpan.FromMilliseconds(6000.0)
             }).GetAwaiter().GetResult();
 
@@ -63,7 +63,7 @@ namespace Client.Services.Calibration.Steps
                 commandResult = CommandDispatcher.EnqueueRequestAsync(new CommandRequest
                 {
                     CommandType = CommandType.Normalize,
-                    CommandRequestType = CommandRequestType.SetTerminatedCommand,
+                    CommandRequestType = CommandRequestType.GetTerminatedCommand,
                     ResponseTimeout = TimeSpan.FromMilliseconds(6000.0)
                 }).GetAwaiter().GetResult();
 
