@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using Client.Services.Application;
 using Client.View;
-using Client.ViewModel;
 using CommonServiceLocator;
 using log4net.Config;
 
@@ -27,7 +26,6 @@ namespace Client
             locator.GetInstance<ICliArgsService>().Update(e.Args.ToList());
 
             var window = locator.GetInstance<IndicatorWindow>();
-            window.DataContext = ((ViewModelLocator)Resources["Locator"]).Indicator;
             MainWindow = window;
             window.Show();
         }

@@ -1,5 +1,4 @@
 using System.Reflection;
-using System.Security;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -8,13 +7,13 @@ using System.Windows.Interactivity;
 namespace Client.View
 {
     /// <summary>
-    /// Lets a PasswordBox's SecurePassword flow to a bound view model property. Updates run one way
+    /// Lets a PasswordBox's Password flow to a bound view model property. Updates run one way
     /// only, from the box to the source.
     /// </summary>
     public class PasswordBoxBindingBehavior : Behavior<PasswordBox>
     {
         public static readonly DependencyProperty PasswordProperty =
-            DependencyProperty.Register("Password", typeof(SecureString), typeof(PasswordBoxBindingBehavior));
+            DependencyProperty.Register("Password", typeof(string), typeof(PasswordBoxBindingBehavior));
 
         protected override void OnAttached()
         {
@@ -23,9 +22,9 @@ namespace Client.View
             AssociatedObject.PasswordChanged += OnPasswordBoxValueChanged;
         }
 
-        public SecureString Password
+        public string Password
         {
-            get => (SecureString)GetValue(PasswordProperty);
+            get => (string)GetValue(PasswordProperty);
             set => SetValue(PasswordProperty, value);
         }
 
@@ -38,7 +37,7 @@ namespace Client.View
                 // resolves to null, and then nothing is written.
                 PropertyInfo property = exp.DataItem.GetType().GetProperty(exp.ParentBinding.Path.Path);
                 if (property != null)
-                    property.SetValue(exp.DataItem, AssociatedObject.SecurePassword, null);
+                    property.SetValue(exp.DataItem, AssociatedObject.Password, null);
             }
         }
     }

@@ -385,10 +385,9 @@ namespace Client.ViewModel.Indicator
                 m_tinyMessengerHub.Publish(new RequestRefreshScaleSettingsMessage());
             });
 
-            // Unlike the others, this callback leaves IsScaleTestFlyoutOpen unchanged and only
-            // publishes the refresh.
             flyoutService.Add(FlyoutType.ScaleTest, x =>
             {
+                IsScaleTestFlyoutOpen = x;
                 m_tinyMessengerHub.Publish(new RequestRefreshScaleTestMessage());
             });
 
