@@ -2,7 +2,6 @@ namespace iQube2FirmwareUpdate
 {
     using System;
     using System.IO;
-    using System.Reflection;
     using System.Windows;
 
     using CommonServiceLocator;
@@ -18,9 +17,7 @@ namespace iQube2FirmwareUpdate
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
-            log4net.Config.XmlConfigurator.Configure(
-                log4net.LogManager.GetRepository(Assembly.GetEntryAssembly()),
-                new FileInfo(Path.Combine(AppContext.BaseDirectory, "log4net.config")));
+            log4net.Config.XmlConfigurator.Configure(new FileInfo(Path.Combine(AppContext.BaseDirectory, "log4net.config")));
 
             var locator = Bootstrapper.Initialize();
             ServiceLocator.SetLocatorProvider(() => locator);

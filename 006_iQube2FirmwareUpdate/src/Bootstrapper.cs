@@ -6,6 +6,7 @@ using log4net;
 using CommonServiceLocator;
 using Unity;
 using Unity.Lifetime;
+using Unity.ServiceLocation;
 using Microsoft.Practices.Unity.InterceptionExtension;
 
 using Core.UnityContrib;
