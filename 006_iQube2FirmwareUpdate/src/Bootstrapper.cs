@@ -115,19 +115,28 @@ namespace iQube2FirmwareUpdate
                     new Interceptor<InterfaceInterceptor>(),
                     new InterceptionBehavior<Log4NetInfoLoggingInterceptionBehavior>());
 
-                unity.RegisterType<MainWindow>(new TransientLifetimeManager());
-
                 // Transient, so each binding to the locator's Main resolves a new view model.
                 unity.RegisterType<IMainWindowViewModel, MainWindowViewModel>(
                     new TransientLifetimeManager(),
                     new Interceptor<InterfaceInterceptor>(),
                     new InterceptionBehavior<Log4NetInfoLoggingInterceptionBehavior>());
+
+                RegisterViews(unity);
             }
             catch (Exception)
             {
             }
 
             return unity;
+        }
+
+        /// <summary>
+        /// The WPF window, registered last in a method of its own, so that the rest of the container
+        /// can be built where WPF cannot be loaded.
+        /// </summary>
+        private static void RegisterViews(IUnityContainer unity)
+        {
+            unity.RegisterType<MainWindow>(new TransientLifetimeManager());
         }
 
         #endregion Methods

@@ -165,13 +165,13 @@ namespace ESA.FlashMagic.ARM
             var lastBlock = -1;
             foreach (var pair in image)
             {
-                action(pair.Key, pair.Value);
                 var block = pair.Key / BlockSize;
                 if (block != lastBlock)
                 {
                     progress?.Invoke(status, (uint)block, blocks, callbackParam);
                     lastBlock = block;
                 }
+                action(pair.Key, pair.Value);
             }
         }
 
