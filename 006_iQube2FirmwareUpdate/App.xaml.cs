@@ -1,13 +1,13 @@
+using System;
+using System.IO;
+using System.Windows;
+
+using CommonServiceLocator;
+
+using iQube2FirmwareUpdate.View;
+
 namespace iQube2FirmwareUpdate
 {
-    using System;
-    using System.IO;
-    using System.Windows;
-
-    using CommonServiceLocator;
-
-    using iQube2FirmwareUpdate.View;
-
     /// <summary>
     /// Start: configures logging, builds the container, sets the service locator and shows the main window;
     /// disposes the container on exit.
