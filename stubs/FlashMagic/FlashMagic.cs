@@ -110,17 +110,15 @@ namespace ESA.FlashMagic.ARM
             m_port = null;
         }
 
+        /// <summary>Erases the whole flash (the one erase type called) to 0xFF.</summary>
         public void Erase(EraseTypes eraseType, int[] sectors, int option, PROGRESSFUNC progress, object callbackParam, string filename)
         {
             CheckConnected();
             const uint blocks = FlashSize / BlockSize;
             for (uint block = 0; block < blocks; block++)
             {
-                for (var i = 0; i < BlockSize; i++)
-                {
-                    m_flash[block * BlockSize + i] = 0xFF;
-                }
                 progress?.Invoke(OperationStatus.Erasing, block, blocks, callbackParam);
+                Array.Fill(m_flash, (byte)0xFF, (int)block * BlockSize, BlockSize);
             }
         }
 
