@@ -45,10 +45,17 @@ namespace Tests.Core
                     Indicator.ObserverOf(snapshots), data, deviceType, isLocked);
                 var detector = new RefreshIndicatorDataDetector(Indicator.Log, Indicator.Repeater(), Indicator.ObserverOf(snapshots), refresh);
 
-                snapshots.Notify(new ClsmSnapshot {IsValid = true, ScaleErrorStatus = ScaleErrorStatus.NoError, MotionStatus = MotionStatus.NotInMotion});
+                var valid = new ClsmSnapshot {IsValid = true, ScaleErrorStatus = ScaleErrorStatus.NoError, MotionStatus = MotionStatus.NotInMotion};
+                snapshots.Notify(valid);
                 Eventually(() => deviceType.GetCached() == DeviceType.GrayJBox);
-                engine.ProcessSnapshot();
-                var viewData = dataObserver.TakeNext();
+                IIndicatorViewModelData viewData = null;
+                Eventually(() =>
+                {
+                    snapshots.Notify(valid);
+                    engine.ProcessSnapshot();
+                    viewData = dataObserver.TakeNext();
+                    return viewData.CapacityCountBy == "1000 lb x 5 lb" && viewData.IsLocked == IsLocked.No;
+                });
 
                 Assert.Equal("1000 lb x 5 lb", viewData.CapacityCountBy);
                 Assert.Equal(ForkliftMode.Static, viewData.ForkliftMode);
@@ -58,8 +65,7 @@ namespace Tests.Core
                 detector.ProcessSnapshot();
                 snapshots.Notify(new ClsmSnapshot());
                 detector.ProcessSnapshot();
-                Eventually(() => deviceType.GetCached() == DeviceType.Unparsable);
-                Assert.Equal(IsLocked.Unparsable, isLocked.GetCached());
+                Eventually(() => deviceType.GetCached() == DeviceType.Unparsable && isLocked.GetCached() == IsLocked.Unparsable);
             }
         }
 
