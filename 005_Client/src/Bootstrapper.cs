@@ -157,7 +157,7 @@ namespace Client
                     .RegisterType<IAvailableSerialPorts, SerialPortsApiClient>( new TransientLifetimeManager())
                     .RegisterType<IPrintTicketApiClient, PrintTicketApiClient>( new TransientLifetimeManager())
                     .RegisterType<IRefreshIndicatorDataApiClient, RefreshIndicatorDataApiClient>( new TransientLifetimeManager())
-                    .RegisterType<IIndicatorViewModel, IndicatorViewModel>( new TransientLifetimeManager())
+                    .RegisterType<IIndicatorViewModel, IndicatorViewModel>( new ContainerControlledLifetimeManager())
                     .RegisterType<IMiniIndicatorViewModel, MiniIndicatorViewModel>( new ContainerControlledLifetimeManager())
 
                     .RegisterType<ICalibrationViewModel, CalibrationViewModel>( new TransientLifetimeManager())
@@ -227,6 +227,8 @@ namespace Client
                     .RegisterInstance(container.Resolve<IWeighmentLogger>())
                     .RegisterInstance(container.Resolve<IDataLogManager>())
                     .Resolve<IMiniIndicatorViewModel>();
+                container.Resolve<IIndicatorDataService>().Start();
+                container.Resolve<ISnapshotService>().Start();
                 RegisterViews(container);
             }
             catch (Exception )

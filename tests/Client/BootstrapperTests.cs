@@ -35,8 +35,16 @@ namespace Tests.Client
     /// controls and window position manager) must be there, because InitializeContainer swallows
     /// the exception of a failed step and leaves the registrations after it out.
     /// </summary>
+    [Collection("Client")]
     public class BootstrapperTests
     {
+        private readonly ClientFixture m_client;
+
+        public BootstrapperTests(ClientFixture client)
+        {
+            m_client = client;
+        }
+
         [Fact]
         public void Initialize_RegistersEverythingTheJobsResolve()
         {
@@ -73,7 +81,7 @@ namespace Tests.Client
             Assert.Empty(missing);
             Assert.NotNull(locator.GetInstance<IPersistSettings>("ScaleConnectionPersistSettings"));
             Assert.NotNull(locator.GetInstance<IPersistSettings>("PrinterConnectionPersistSettings"));
-            Assert.Equal(new Uri("http://localhost:9015/"), locator.GetInstance<IHttpClientFactory>().Get().BaseAddress);
+            Assert.Equal(new Uri(m_client.Host.Address), locator.GetInstance<IHttpClientFactory>().Get().BaseAddress);
         }
 
         [Fact]

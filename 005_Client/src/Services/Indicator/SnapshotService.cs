@@ -4,6 +4,8 @@ namespace Client.Services.Indicator
     using Api;
     using Core.Common;
     using Core.Model;
+    using Core.Model.Messages;
+    using TinyMessenger;
 
     /// <summary>
     /// Same pattern as IndicatorDataService: it polls the snapshot API about every 60 ms and sends
@@ -19,17 +21,20 @@ namespace Client.Services.Indicator
         private readonly IActionRepeater m_getSnapshotAction;
         private readonly Core.Common.IObservable<ClsmSnapshot> m_snapshotObservable;
         private readonly ISnapshotApiClient m_snapshotApiClient;
+        private readonly ITinyMessengerHub m_tinyMessengerHub;
 
         public SnapshotService(log4net.ILog logger,
                                     IActionRepeater actionRepeater,
                                     Core.Common.IObservable<ClsmSnapshot> observable,
-                                    ISnapshotApiClient snapshotApiClient)
+                                    ISnapshotApiClient snapshotApiClient,
+                                    ITinyMessengerHub tinyMessengerHub)
         {
             m_logger = logger;
             m_getSnapshotAction = InitializeActionRepeater(actionRepeater);
 
             m_snapshotObservable = observable;
             m_snapshotApiClient = snapshotApiClient;
+            m_tinyMessengerHub = tinyMessengerHub;
         }
 
         public void Dispose()
@@ -76,6 +81,8 @@ namespace Client.Services.Indicator
             var snapshotViewModelData = m_snapshotApiClient.GetAsync().GetAwaiter().GetResult();
 
             m_snapshotObservable.Notify(snapshotViewModelData);
+            // The data logger takes its snapshots from this message.
+            m_tinyMessengerHub.Publish(new CommandSnapshotMessage<ClsmSnapshot>(snapshotViewModelData));
         }
     }
 }

@@ -63,7 +63,7 @@ namespace Client.ViewModel.Diagnostic
 		/// <summary>
 		/// A refresh request clears both the input and the terminal output.
 		/// </summary>
-		private void RequestRefreshMessageHandler(RequestRefreshTerminalMessage msg)
+		private void RequestRefreshMessageHandler(RequestRefreshScaleTestMessage msg)
 		{
 			this.InitializeData();
 		}
@@ -110,7 +110,7 @@ namespace Client.ViewModel.Diagnostic
 		private void SubscribeToMessenger(ITinyMessengerHub messengerHub)
 		{
 			this.m_requestRefreshMessageSubscriptionToken =
-				messengerHub.Subscribe<RequestRefreshTerminalMessage>(this.RequestRefreshMessageHandler);
+				messengerHub.Subscribe<RequestRefreshScaleTestMessage>(this.RequestRefreshMessageHandler);
 		}
 
 		public RelayCommand SendCommand
