@@ -6,6 +6,7 @@ using Client.Services.Application;
 using Client.View;
 using Client.ViewModel;
 using CommonServiceLocator;
+using GalaSoft.MvvmLight.Threading;
 using log4net.Config;
 
 namespace Client
@@ -20,6 +21,8 @@ namespace Client
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
+            // The view models hand readings and lists to the views through MvvmLight's UI dispatcher.
+            DispatcherHelper.Initialize();
             XmlConfigurator.Configure(new FileInfo(Path.Combine(AppContext.BaseDirectory, "log4net.config")));
 
             var locator = Bootstrapper.Initialize();

@@ -59,7 +59,7 @@ namespace Tests.Core
                 snapshots.Notify(new ClsmSnapshot());
                 detector.ProcessSnapshot();
                 Eventually(() => deviceType.GetCached() == DeviceType.Unparsable);
-                Assert.Equal(IsLocked.Unparsable, isLocked.GetCached());
+                Eventually(() => isLocked.GetCached() == IsLocked.Unparsable);
             }
         }
 
