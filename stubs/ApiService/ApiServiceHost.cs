@@ -214,31 +214,40 @@ namespace ApiService
                     return;
                 }
 
+                // A reply that fails, as when the client leaves or the host stops meanwhile,
+                // ends that reply only.
                 try
                 {
-                    var path = context.Request.Url.AbsolutePath.Trim('/');
-                    var key = path.StartsWith(ROUTE_PREFIX, StringComparison.OrdinalIgnoreCase)
-                        ? context.Request.HttpMethod + " " + path.Substring(ROUTE_PREFIX.Length)
-                        : string.Empty;
-                    if (m_routes.TryGetValue(key, out var route))
+                    try
                     {
-                        route(context);
+                        var path = context.Request.Url.AbsolutePath.Trim('/');
+                        var key = path.StartsWith(ROUTE_PREFIX, StringComparison.OrdinalIgnoreCase)
+                            ? context.Request.HttpMethod + " " + path.Substring(ROUTE_PREFIX.Length)
+                            : string.Empty;
+                        if (m_routes.TryGetValue(key, out var route))
+                        {
+                            route(context);
+                        }
+                        else
+                        {
+                            context.Response.StatusCode = (int) HttpStatusCode.NotFound;
+                        }
                     }
-                    else
+                    catch (Exception exception)
                     {
-                        context.Response.StatusCode = (int) HttpStatusCode.NotFound;
+                        Console.Error.WriteLine(exception);
+                        context.Response.StatusCode = (int) HttpStatusCode.InternalServerError;
+                    }
+                    finally
+                    {
+                        // A body left unread would be taken for the next request on the same connection.
+                        context.Request.InputStream.CopyTo(Stream.Null);
+                        context.Response.Close();
                     }
                 }
                 catch (Exception exception)
                 {
                     Console.Error.WriteLine(exception);
-                    context.Response.StatusCode = (int) HttpStatusCode.InternalServerError;
-                }
-                finally
-                {
-                    // A body left unread would be taken for the next request on the same connection.
-                    context.Request.InputStream.CopyTo(Stream.Null);
-                    context.Response.Close();
                 }
             }
         }

@@ -100,6 +100,10 @@ namespace IndicatorDevice
             {
                 // stopped
             }
+            catch (InvalidOperationException)
+            {
+                // stopped before this thread first accepted
+            }
         }
 
         private void Serve(TcpClient client)

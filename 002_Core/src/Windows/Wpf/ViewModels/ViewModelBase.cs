@@ -1,6 +1,7 @@
 namespace Core.Windows.Wpf.ViewModels
 {
     using System;
+    using System.Collections.Concurrent;
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.Linq;
@@ -12,7 +13,8 @@ namespace Core.Windows.Wpf.ViewModels
     /// </summary>
     public abstract class ViewModelBase : IViewModel
     {
-        private readonly Dictionary<string, object> m_values = new Dictionary<string, object>();
+        // View models set their properties from worker threads as well as the UI thread.
+        private readonly ConcurrentDictionary<string, object> m_values = new ConcurrentDictionary<string, object>();
         private readonly Dictionary<string, UiValidationError> m_uiValidationErrors = new Dictionary<string, UiValidationError>();
 
         public event PropertyChangedEventHandler PropertyChanged;
