@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Client.Model.Messages;
 using Client.Services.Api;
+using Client.Services.Application;
 using Client.Services.Calibration;
 using Client.Services.Configuration;
 using Client.Services.Diagnostic;
@@ -40,6 +41,19 @@ namespace Tests.Client
         private ApiService.Indicator Indicator => m_client.Host.Indicator;
 
         private T Get<T>() => m_client.Locator.GetInstance<T>();
+
+        [Fact]
+        public void C1_Flyouts_OpenOnTheIndicatorViewModelTheWindowShows()
+        {
+            var created = (IndicatorViewModel) Get<IIndicatorViewModel>();
+            var shown = (IndicatorViewModel) Get<IIndicatorViewModel>();
+
+            Get<IFlyoutService>().Open(FlyoutType.Terminal);
+
+            Assert.True(shown.IsTerminalFlyoutOpen);
+            Get<IFlyoutService>().Close(FlyoutType.Terminal);
+            Assert.False(created.IsTerminalFlyoutOpen);
+        }
 
         [Fact]
         public void C2_LiveWeightAndStatus_ReachTheObserver()
@@ -205,7 +219,7 @@ namespace Tests.Client
         public void C10_C12_PrinterSettingsAndUserMode_AreListedSavedAndSet()
         {
             var serviceSettings = Get<IServiceSettings>();
-            var clientSettings = Get<global::Client.Services.Application.IClientSettings>();
+            var clientSettings = Get<IClientSettings>();
             Indicator.Values["MODES"] = "102|103";
             var userMode = new ServiceUserModeSettings { Id = "103" };
             userMode.PrinterCommunicationSettings.CommunicationMethod = CommunicationMethods.TCPIP;
