@@ -1,4 +1,5 @@
 using System;
+using Common.IO;
 
 namespace EVTADOR.IO
 {
