@@ -7,8 +7,10 @@ namespace Microsoft.Practices.Unity.InterceptionExtension
 {
    using System;
    using System.Collections.Generic;
+   using System.ComponentModel;
    using System.Linq;
    using System.Reflection;
+   using System.Runtime.CompilerServices;
    using global::Unity;
    using global::Unity.Builder;
    using global::Unity.Extension;
@@ -122,8 +124,18 @@ namespace Microsoft.Practices.Unity.InterceptionExtension
 
       internal IList<IInterceptionBehavior> Behaviors { get; set; }
 
+      private readonly ConditionalWeakTable<PropertyChangedEventHandler, PropertyChangedEventHandler> m_senderHandlers =
+         new ConditionalWeakTable<PropertyChangedEventHandler, PropertyChangedEventHandler>();
+
       protected override object Invoke(MethodInfo targetMethod, object[] args)
       {
+         // Change notifications reach the subscriber from the proxy it subscribed to, not from the
+         // target behind it, as data binding looks its listeners up by sender.
+         if (args?.Length == 1 && args[0] is PropertyChangedEventHandler handler)
+         {
+            args = new object[] { m_senderHandlers.GetValue(handler, h => (sender, e) => h(this, e)) };
+         }
+
          var input = new MethodInvocation(targetMethod, Target, args);
          var index = 0;
          GetNextInterceptionBehaviorDelegate getNext = null;
