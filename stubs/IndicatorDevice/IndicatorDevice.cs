@@ -1,7 +1,8 @@
 // Stand-in for the scale indicator (the device cannot be had here): a plain TCP server on
 // 127.0.0.1 speaking the text protocol that Core's ClsImDriver and IndicatorCommunicationsTCP speak.
 // "NAME" reads a value, "NAME=value" sets one ("OK"), "??" answers an unknown name, and a set outside
-// setup mode answers "?? Privs Error!". Each reply ends in CR, with no echo. "S" answers a stream
+// setup mode answers "?? Privs Error!". A PASSCALC set (the unlock password) is always refused with
+// "?? Error!", leaving the seed and ISLOCKED as they are: this stand-in cannot check one. Each reply ends in CR, with no echo. "S" answers a stream
 // frame built from the state: the static format in FORKMODE=STATIC, else the in-motion pipe-delimited
 // format. Start it with `dotnet run --project stubs/IndicatorDevice [port]` (default 10001).
 using System;
@@ -77,6 +78,7 @@ namespace IndicatorDevice
                 if (name == "KPRINT") Interlocked.Increment(ref PrintCount);
                 return State[name];
             }
+            if (name == "PASSCALC") return "?? Error!";
             if (!SetupMode) return "?? Privs Error!";
             State[name] = parts[1];
             return "OK";

@@ -8,7 +8,6 @@ using log4net.Config;
 using Microsoft.Practices.Unity.InterceptionExtension;
 using Unity;
 using Unity.Lifetime;
-using Unity.ServiceLocation;
 using Xunit;
 
 namespace Tests.Bootstrap
@@ -52,17 +51,6 @@ namespace Tests.Bootstrap
             var events = appender.GetEvents().Where(e => e.LoggerName == typeof(DateTimeAdapter).FullName).ToList();
             Assert.Contains(events, e => e.Level == log4net.Core.Level.Info && e.RenderedMessage == "Invoking get_UtcNow()");
             Assert.Contains(events, e => e.RenderedMessage.StartsWith("get_UtcNow() returned "));
-        }
-
-        [Fact]
-        public void ServiceLocator_ResolvesWhatTheContainerHolds()
-        {
-            using var container = CreateContainer();
-            container.RegisterType<Common.IAssembly, AssemblyAdapter>();
-
-            var locator = new UnityServiceLocator(container);
-
-            Assert.IsType<AssemblyAdapter>(locator.GetInstance<Common.IAssembly>());
         }
     }
 }

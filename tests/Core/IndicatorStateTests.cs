@@ -78,7 +78,9 @@ namespace Tests.Core
                 var mode = new ModeRequester(indicator.Dispatcher);
 
                 Assert.Equal(("", "4711"), await passCalc.GetSeedAsync());
-                Assert.Equal("", await passCalc.SetPasswordAsync("1234"));
+                Assert.Equal("A command error has occurred while communicating with the scale. Please restart current process and try again.",
+                    await passCalc.SetPasswordAsync("1234"));
+                Assert.Equal(("", "4711"), await passCalc.GetSeedAsync());
                 Assert.Equal("", await mode.SetModeAsync("2"));
                 Assert.Equal(("", "2"), await mode.GetModeAsync());
                 Assert.Equal(new[] {"1", "2", "3"}, (await mode.GetModesAsync()).Item2);

@@ -22,7 +22,7 @@ namespace Core.Communications
         public event EventHandler<SendingEventArgs> Sending;
 
         /// <summary>
-        /// Busy-waits on the multimedia timer for finer timing than Thread.Sleep; it yields every
+        /// Busy-waits on Environment.TickCount (NativeMethods.timeGetTime); it yields every
         /// 25 polls so other threads can run. Returns the elapsed milliseconds.
         /// </summary>
         protected int Delay(int milliseconds)

@@ -137,8 +137,8 @@ namespace ScaleTest
 
                 // Core
                 container.RegisterInstance<IMessenger>(Messenger.Default);
-                // Must run before Mapper.Engine is registered, so the registered engine already
-                // holds the validated map.
+                // InitAutoMapper builds and validates the map, so the IMapper it returns and that is
+                // registered here already holds the validated map.
                 container.RegisterInstance(InitAutoMapper());
                 container.RegisterType<ITinyMessengerHub, TinyMessengerHub>(new ContainerControlledLifetimeManager());
                 container.RegisterType<ICollectionFactory, CollectionFactory>(new TransientLifetimeManager());
@@ -194,7 +194,7 @@ namespace ScaleTest
 
         private static Func<IClsmSnapshot, bool> ThresholdDetectFunc()
         {
-            // True only for Off or Live capture modes; every other mode counts as below the
+            // True only for Unparsable or LiveWeight capture modes; every other mode counts as below the
             // threshold.
             return snapshot => CaptureMode.Unparsable == snapshot.CaptureMode ||
                                        CaptureMode.LiveWeight == snapshot.CaptureMode ;

@@ -307,7 +307,7 @@ namespace ScaleTest
       this.ScaleStatusTestExplanationTextBlock.Text = result.StatusExplanation;
       // The load-cell limit for the health check is based on the value in the Single Weight tab's
       // text box, not on a health-specific value.
-      double.TryParse(this.SingleWeightTextBox.Text, out double testTargetWeight1);
+      double testTargetWeight1 = Convert.ToDouble(this.SingleWeightTextBox.Text);
       result.StatusExplanation = this.AddCellHealthExplanation(result.StatusExplanation, testTargetWeight1);
       if (result.StatusDescription.Contains("PASSED"))
       {

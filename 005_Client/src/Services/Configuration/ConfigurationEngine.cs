@@ -210,7 +210,7 @@ namespace Client.Services.Configuration
             var enumEvaluator = m_enumEvaluatorFactory.Create<PrimaryUnits>();
             configurationData.PrimaryUnits = enumEvaluator.ParseEnum(commandResponse.ProcessedResponse, PrimaryUnits.Unparsable);
 
-            // Undefined doubles as the parse-failure fallback, so a scale reply that names it is
+            // Unparsable doubles as the parse-failure fallback, so a scale reply that names it is
             // also rejected.
             if (configurationData.PrimaryUnits == PrimaryUnits.Unparsable)
             {

@@ -235,7 +235,7 @@ namespace Client.Services.Diagnostic
         /// <returns>bool</returns>
         private static bool IsResponseTypeAcceptable(CommandResponseType responseType)
         {
-            // NoData counts as success as well as Value.
+            // Ok counts as success as well as Data.
             return responseType == CommandResponseType.Data || responseType == CommandResponseType.Ok;
         }
     }

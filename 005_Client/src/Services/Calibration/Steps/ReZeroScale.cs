@@ -59,8 +59,8 @@ namespace Client.Services.Calibration.Steps
                 return;
             }
 
-            // Only the three-series device type records its normal zero values; every other type
-            // goes straight on to scale verification.
+            // A Gray JBox goes on to calibrate positive pitch with no weight; every other type goes
+            // to the end of the Red JBox two-point calibration.
             var nextStepType = CalibrationEngine.GetDeviceType().Equals(DeviceType.GrayJBox)
                 ? StepType.CalibratePositivePitchNoWeight
                 : StepType.EndOfRedJBoxTwoPointCalibration;

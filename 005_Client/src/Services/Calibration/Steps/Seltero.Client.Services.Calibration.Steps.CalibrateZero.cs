@@ -64,9 +64,9 @@ namespace Client.Services.Calibration.Steps
                 var commandResponse = this.CommandDispatcher.RequestCommandSetAsync(CommandType.SpanWeight, ConvertDouble(inputData.SpanWeight.Value)).GetAwaiter().GetResult();
                 if (IsValidCommandResponse(commandResponse))
                 {
-                    // The zero command goes as an immediate request with a 6000 ms timeout, so the
-                    // scale has up to 6 seconds to finish before the response is treated as
-                    // failed.
+                    // The zero command goes as a GetTerminatedCommand request, which waits for a
+                    // terminated reply with a 6000 ms timeout, so the scale has up to 6 seconds to
+                    // finish before the response is treated as failed.
                     var request = new CommandRequest
                     {
                         CommandType = CommandType.CalibrateZero,

@@ -26,7 +26,7 @@ namespace ScaleTest.ViewModel.Diagnostic
 
         public bool ClearDiagnosticFlags ( )
         {
-            // Only Success and SuccessWithExtendedResponse count as cleared; IsValid is not
+            // Only Ok and Data count as cleared; IsValid is not
             // consulted here.
             CommandResponse response = GetCommandValueResponse ( CommandType.DiagnosticStatusClear ) ;
             return IsResponseTypeAcceptable ( response.CommandResponseType ) ;
