@@ -2,9 +2,10 @@
 // 127.0.0.1 speaking the text protocol that Core's ClsImDriver and IndicatorCommunicationsTCP speak.
 // "NAME" reads a value, "NAME=value" sets one ("OK"), "??" answers an unknown name, and a set outside
 // setup mode answers "?? Privs Error!". A PASSCALC set (the unlock password) is always refused with
-// "?? Error!", leaving the seed and ISLOCKED as they are: this stand-in cannot check one. Each reply ends in CR, with no echo. "S" answers a stream
-// frame built from the state: the static format in FORKMODE=STATIC, else the in-motion pipe-delimited
-// format. Start it with `dotnet run --project stubs/IndicatorDevice [port]` (default 10001).
+// "?? Error!", leaving the seed and ISLOCKED as they are: this stand-in cannot check one. Each reply
+// ends in CR, with no echo. "S" answers a stream frame built from the state: the static format in
+// FORKMODE=STATIC, else the in-motion pipe-delimited format. Start it with
+// `dotnet run --project stubs/IndicatorDevice [port]` (default 10001).
 using System;
 using System.Collections.Concurrent;
 using System.Globalization;
