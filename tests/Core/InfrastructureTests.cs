@@ -9,7 +9,8 @@ namespace Tests.Core
 {
     public class InfrastructureTests
     {
-        // L9: the repeater runs its action until stopped; it cannot start without one.
+        // L9: the repeater runs its action until stopped, however often it was started; it cannot
+        // start without one, nor be initialized while it runs.
         [Fact]
         public void ActionRepeater_RepeatsUntilStopped()
         {
@@ -18,6 +19,9 @@ namespace Tests.Core
             Assert.Throws<InvalidOperationException>(() => repeater.Start());
             repeater.Initialize(() => Interlocked.Increment(ref count), 100);
             repeater.Start();
+            Thread.Sleep(50);
+            repeater.Start();
+            Assert.Throws<InvalidOperationException>(() => repeater.Initialize(() => { }, 100));
             var deadline = DateTime.Now.AddSeconds(5);
             while (Volatile.Read(ref count) < 3 && DateTime.Now < deadline) Thread.Sleep(10);
             repeater.Stop();

@@ -102,7 +102,7 @@ namespace Core.Common
 		private Task CreateActionTaskAsync(CancellationToken cancellationToken)
 		{
 			// StartNew with an async lambda returns the outer task, which finishes at the lambda's
-			// first await, not when the loop ends.
+			// first await; Unwrap gives the inner task, which finishes when the loop ends.
 			return Task.Factory.StartNew(
 
 				async () =>
@@ -125,7 +125,7 @@ namespace Core.Common
 				},
 				cancellationToken,
 				TaskCreationOptions.LongRunning,
-				TaskScheduler.Current);
+				TaskScheduler.Current).Unwrap();
 		}
 
 		private TimeSpan ExecuteAction(Action action)
@@ -151,9 +151,8 @@ namespace Core.Common
 
 		private static bool IsTaskRunning(Task actionTask)
 		{
-			// Only Running counts, so a task that is created but not yet started is treated as
-			// idle.
-			return actionTask?.Status.Equals(TaskStatus.Running) ?? false;
+			// Any task that has not completed counts as running.
+			return actionTask != null && !actionTask.IsCompleted;
 		}
 
 		private void StartActionTask()
