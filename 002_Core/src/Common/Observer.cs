@@ -29,7 +29,19 @@ namespace Core.Common
         public void OnNext(T value)
         {
             // May block when the collection is full, which also blocks the observable's Notify.
-            m_blockingCollectionAdapter.Add(value);
+            if (m_isCompleted)
+            {
+                return;
+            }
+
+            try
+            {
+                m_blockingCollectionAdapter.Add(value);
+            }
+            catch (InvalidOperationException) when (m_isCompleted)
+            {
+                // Completed concurrently; the value is not needed by this observer.
+            }
         }
 
         public T TakeNext()
@@ -63,6 +75,6 @@ namespace Core.Common
         private readonly ICollectionFactory m_collectionFactory;
         private IBlockingCollectionAdapter<T> m_blockingCollectionAdapter;
 
-        private bool m_isCompleted;
+        private volatile bool m_isCompleted;
     }
 }
