@@ -28,13 +28,13 @@ namespace Core.Communications
         protected int Delay(int milliseconds)
         {
             int start = NativeMethods.timeGetTime();
-            // timeGetTime wraps around, so near the wrap end can overflow and the loop may exit at
-            // once.
-            int end = start + milliseconds;
-            int current = 0;
+            // timeGetTime wraps around, so times are compared by their difference rather than
+            // directly.
+            int end = unchecked(start + milliseconds);
+            int current = start;
             int i = 0;
 
-            while (current < end)
+            while (unchecked(current - end) < 0)
             {
                 if ((i % 25) == 0)
                 {
@@ -45,7 +45,7 @@ namespace Core.Communications
                 i++;
                 current = NativeMethods.timeGetTime();
             }
-            return (current - start);
+            return unchecked(current - start);
         }
 
         protected void OnReceiving(ReceivingEventArgs e)
