@@ -122,8 +122,8 @@ namespace Core.Communications
                         String strippedCommand = StripEcho(command, receieveData);
 
                         // The reply was only the echoed command, so the real response has not
-                        // arrived yet. This flag is never reset, so every later empty result keeps
-                        // the loop reading.
+                        // arrived yet. This flag is never reset, so every later empty successful
+                        // result keeps the loop reading.
                         if (strippedCommand.Length == 0 && receieveData.Length > 0)
                         {
                             hasSkippedEcho = true;
@@ -139,7 +139,7 @@ namespace Core.Communications
                         break;
                     }
                 }
-            } while (lastData.Length == 0 && hasSkippedEcho || receiveProcessor.ReceiveProcessStatus == default(ReceiveProcessStatus));
+            } while (lastData.Length == 0 && hasSkippedEcho && receiveProcessor.ReceiveProcessStatus == ReceiveProcessStatus.Success || receiveProcessor.ReceiveProcessStatus == default(ReceiveProcessStatus));
 
             return lastData;
         }
