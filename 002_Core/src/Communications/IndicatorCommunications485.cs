@@ -126,9 +126,8 @@ namespace Core.Communications
                 if (removeEcho)
                 {
 
-                    // The echo is compared against the unwrapped command, so a framed echo
-                    // starting with STX will not match.
-                    string echoedData = StripEcho(command, receivedData);  // Sends data terminates in a carriage return.
+                    // The echo is compared against the framed command that was sent, starting with STX.
+                    string echoedData = StripEcho(wrappedData, receivedData);  // Sends data terminates in a carriage return.
 
                     // Only an echo was received, so receive again.
                     if (echoedData.Length == 0 && receivedData.Length > 0)
@@ -143,7 +142,7 @@ namespace Core.Communications
                     result = receivedData;
                     break;
                 }
-            } while ((result.Length == 0) && (receiveAgain));
+            } while ((result.Length == 0) && (receiveAgain) && receiveProcessor.ReceiveProcessStatus == ReceiveProcessStatus.Success);
 
 
             // Unwrap runs on both paths, so replies missing the frame or from another address come
