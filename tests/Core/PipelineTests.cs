@@ -108,6 +108,34 @@ namespace Tests.Core
             }
         }
 
+        // A device that echoes the command and then stays silent times out instead of being read for ever.
+        [Fact]
+        public void TcpLink_EchoWithoutReply_TimesOut()
+        {
+            var echo = new TcpListener(IPAddress.Loopback, 0);
+            echo.Start();
+            try
+            {
+                Task.Run(() =>
+                {
+                    var stream = echo.AcceptTcpClient().GetStream();
+                    var buffer = new byte[64];
+                    stream.Write(buffer, 0, stream.Read(buffer, 0, buffer.Length));
+                });
+                using (var link = new IndicatorCommunicationsTCP(IPAddress.Loopback, ((IPEndPoint)echo.LocalEndpoint).Port, null))
+                {
+                    link.Open();
+                    var reply = Task.Run(() => link.GetTerminatedData("MODE\r", 0, TimeSpan.FromMilliseconds(200), new List<string> {"\r"}));
+                    Assert.True(reply.Wait(TimeSpan.FromSeconds(5)));
+                    Assert.Equal("", reply.Result);
+                }
+            }
+            finally
+            {
+                echo.Stop();
+            }
+        }
+
         // L3: EDP text commands through the parser, the driver and the dispatcher.
         [Fact]
         public async Task EdpCommandService_ReadsSetsAndRefuses()

@@ -105,7 +105,7 @@ namespace Core.Communications {
           returnValue = commResult;
           break;
         }
-      } while (returnValue.Length == 0 && receivedNoEcho);
+      } while (returnValue.Length == 0 && receivedNoEcho && receiveProcessor.ReceiveProcessStatus == ReceiveProcessStatus.Success);
       
       return returnValue;
     }
@@ -124,8 +124,13 @@ namespace Core.Communications {
     #region IDisposable Members
 
     public void Close() {
-      if (IsOpen) {
-        _socket.Shutdown(SocketShutdown.Both);
+      if (_socket != null) {
+        try {
+          _socket.Shutdown(SocketShutdown.Both);
+        }
+        catch (SocketException) {
+          // The connection is already gone or was never made; closing still follows.
+        }
         _socket.Close();
         // Clearing the field makes IsOpen report false.
         _socket = null;
