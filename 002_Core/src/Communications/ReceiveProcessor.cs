@@ -39,14 +39,13 @@ namespace Core.Communications
 		/// <returns>The number of milliseconds that the thread was suspended.</returns>
 		protected int Delay(int milliseconds)
 		{
-			// timeGetTime returns wrapping milliseconds; the loop compares the absolute time
-			// against startTime plus milliseconds, so the result is elapsed time.
+			// timeGetTime returns wrapping milliseconds; the loop compares the time elapsed
+			// since startTime against milliseconds, so the result is elapsed time.
 			var startTime = NativeMethods.timeGetTime();
-			var duration = startTime + milliseconds;
-			var timePassed = 0;
+			var timePassed = startTime;
 			var count = 0;
 
-			while (timePassed < duration)
+			while (unchecked(timePassed - startTime) < milliseconds)
 			{
 				// Yields the time slice once every 25 polls instead of on every poll, keeping the
 				// wait tight without holding the CPU continuously.
@@ -61,7 +60,7 @@ namespace Core.Communications
 			}
 
 			// Can exceed the request by the clock resolution, e.g. asking for 10 may return 11.
-			return timePassed - startTime;
+			return unchecked(timePassed - startTime);
 		}
 
 		protected static class NativeMethods
