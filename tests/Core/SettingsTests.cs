@@ -11,8 +11,8 @@ namespace Tests.Core
     {
         private static string TempFolder() => Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
 
-        // L8: a saved setting is read back; a main file changed behind the checksum's back, or no
-        // longer readable, gives way to the backup.
+        // L8: a saved setting is read back; a main file changed behind the checksum's back, no
+        // longer readable, or held open elsewhere, gives way to the backup.
         [Fact]
         public void XmlSettings_SavesAndRecoversFromBackup()
         {
@@ -27,6 +27,17 @@ namespace Tests.Core
 
             File.WriteAllText(file, "<ApplicationSettings><Section");
             Assert.Equal("saved", new XmlSettings("Tests", file).GetSetting("Section", "Key", "default"));
+
+            // A main file held open by another process is read from the backup, and a save does not
+            // overwrite it with only the new setting.
+            settings.SaveSetting("Section", "Key", "saved");
+            var before = File.ReadAllText(file);
+            XmlSettings locked;
+            using (File.Open(file, FileMode.Open, FileAccess.Read, FileShare.None))
+                locked = new XmlSettings("Tests", file);
+            Assert.Equal("saved", locked.GetSetting("Section", "Key", "default"));
+            locked.SaveSetting("Section", "Other", "new");
+            Assert.Equal(before, File.ReadAllText(file));
         }
 
         // L8: a missing JSON file is created with the default; a written value is read back; an

@@ -24,6 +24,7 @@ namespace Core.Settings
 		private const string NOTFOUND = "<<nothing>>";
 		private XmlDocument m_xmlDoc;
 		private string m_xmlFilename = "";
+		private bool m_mainFileUnreadable;
 
 
 		private static string AppName
@@ -263,8 +264,8 @@ namespace Core.Settings
 
 	    /// <summary>
 	    /// Order is: parse the main file, read the checksum, compare, then fall back to the backup.
-	    /// Only XmlException triggers the forced backup load. Other load errors reach the outer
-	    /// catch and leave the document as far as it got.
+	    /// Any error loading the main file triggers the forced backup load. A non-XML error also
+	    /// marks the main file unreadable so that saves do not overwrite it.
 	    /// </summary>
 	    private void OpenXmlFile()
 		{
@@ -275,6 +276,7 @@ namespace Core.Settings
 				// A fresh document keeps a reload from retaining old nodes. A missing main file
 				// leaves it without a root element.
 				m_xmlDoc = new XmlDocument();
+				m_mainFileUnreadable = false;
 
                 try
                 {
@@ -292,6 +294,12 @@ namespace Core.Settings
                 catch (XmlException xmlException)
                 {
                     System.Diagnostics.Trace.WriteLine($"{DateTime.Now:yyyy-MM-dd HH:mm:ss.fff} - {GetType().Name} - {xmlException}");
+                    parsingError = true;
+                }
+                catch (Exception readException)
+                {
+                    System.Diagnostics.Trace.WriteLine($"{DateTime.Now:yyyy-MM-dd HH:mm:ss.fff} - {GetType().Name} - {readException}");
+                    m_mainFileUnreadable = true;
                     parsingError = true;
                 }
 
@@ -367,7 +375,8 @@ namespace Core.Settings
 
 
 		/// <summary>
-		/// Every call rewrites the whole file but not the checksum. Call WriteBackupAndChecksum
+		/// Every call rewrites the whole file but not the checksum, unless the main file could not
+		/// be read at load time; then the change stays in memory only. Call WriteBackupAndChecksum
 		/// afterwards, or the next load sees a hash mismatch and turns to the backup.
 		/// </summary>
 		private void StoreSetting(string sectionName, string keyName, string setting)
@@ -462,7 +471,10 @@ namespace Core.Settings
 
 				// Save failures are only logged. The in-memory value has already changed and stays
 				// readable.
-				m_xmlDoc.Save(XmlFilename);
+				if (!m_mainFileUnreadable)
+				{
+					m_xmlDoc.Save(XmlFilename);
+				}
 			}
 			catch (Exception ex)
 			{
