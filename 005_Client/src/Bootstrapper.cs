@@ -231,11 +231,12 @@ namespace Client
                 container.Resolve<ISnapshotService>().Start();
                 RegisterViews(container);
             }
-            catch (Exception )
+            catch (Exception ex)
             {
-                // Any registration or eager resolve that throws is swallowed, and the partly built
+                // Any registration or eager resolve that throws is logged, and the partly built
                 // container is returned anyway. Registrations after the failing step are then
                 // absent, and asking for them fails later, far from the cause.
+                LogManager.GetLogger(typeof(Bootstrapper)).Error("Container initialization failed.", ex);
                 return container;
             }
             return container;
