@@ -48,20 +48,22 @@ namespace Client.Services.Api
         }
 
         /// <summary>
-        /// The response status is not checked, and exceptions are only logged, so callers cannot
+        /// A non-success status or an exception is logged and rethrown, so callers can
         /// learn whether the update took effect.
         /// </summary>
         public async Task UpdateAsync(CommunicationSettingsData communicationSettingsData)
         {
             try
             {
-                await m_httpClientFactory.Get()
+                var response = await m_httpClientFactory.Get()
                     .PostAsJsonAsync("api/v1/scaleCommunicationsSettings/", communicationSettingsData)
                     .ConfigureAwait(false);
+                response.EnsureSuccessStatusCode();
             }
             catch (Exception exception)
             {
                 m_logger.Error(exception);
+                throw;
             }
         }
     }

@@ -149,6 +149,12 @@ namespace Client.ViewModel.Options
             {
                 await TryConnectAsync().ConfigureAwait(false);
             }
+            catch (Exception)
+            {
+                await m_dialogServiceFactory.Get().CloseProgressAsync().ConfigureAwait(false);
+                await m_dialogServiceFactory.Get().ShowMessageResultAsync(PROGRESS_BAR_ERROR_TITLE, USER_ERROR_MESSAGE)
+                                            .ConfigureAwait(false);
+            }
             finally
             {
                 await m_dialogServiceFactory.Get().CloseProgressAsync().ConfigureAwait(false);
