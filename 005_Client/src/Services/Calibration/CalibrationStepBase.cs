@@ -162,7 +162,7 @@ namespace Client.Services.Calibration
         /// </summary>
         public async Task<double?> GetSpanWeightAsync()
         {
-            if (double.TryParse(await CommandDispatcher.RequestCommandValueAsync(CommandType.SpanWeight).ConfigureAwait(false), NumberStyles.Float, NumberFormatInfo.CurrentInfo, out double spanWeight))
+            if (double.TryParse(await CommandDispatcher.RequestCommandValueAsync(CommandType.SpanWeight).ConfigureAwait(false), NumberStyles.Float, NumberFormatInfo.InvariantInfo, out double spanWeight))
             {
                 return spanWeight;
             }
@@ -209,7 +209,7 @@ namespace Client.Services.Calibration
                 return null;
             }
 
-            if (double.TryParse(value, NumberStyles.Float, NumberFormatInfo.CurrentInfo, out double number))
+            if (double.TryParse(value, NumberStyles.Float, NumberFormatInfo.InvariantInfo, out double number))
             {
                 return number;
             }
