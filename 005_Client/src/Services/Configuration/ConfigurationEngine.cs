@@ -291,8 +291,8 @@ namespace Client.Services.Configuration
 
         public async Task<ConfigurationData> SetZeroRangeAsync(ConfigurationData configurationData)
         {
-            // Current-culture ToString; under a comma-decimal culture 2.5 is sent as "2,5".
-            var setValue = configurationData.ZeroRange.ToString();
+            // Invariant-culture ToString; 2.5 is sent as "2.5" whatever the current culture.
+            var setValue = configurationData.ZeroRange?.ToString(CultureInfo.InvariantCulture) ?? string.Empty;
             var commandResponse =
                 await GetCommandSetResponseAsync(CommandType.ZeroRange, setValue).ConfigureAwait(false);
             configurationData.IsValid = commandResponse.IsValid;
