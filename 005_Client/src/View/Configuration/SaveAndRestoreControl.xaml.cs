@@ -30,6 +30,11 @@ namespace Client.View.Configuration
 
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
+            if (m_messengerHub != null)
+            {
+                return;
+            }
+
             // Resolved here rather than in the constructor so the container is consulted only once
             // the control is actually in the visual tree.
             m_messengerHub = ServiceLocator.Current.GetInstance<ITinyMessengerHub>();
@@ -85,8 +90,8 @@ namespace Client.View.Configuration
 
         private void SubscribeToMessages()
         {
-            // Subscribing runs on every Loaded event and nothing unsubscribes, so a control loaded
-            // twice answers each request twice.
+            // Subscribing runs only on the first Loaded event, so a control loaded twice still
+            // answers each request once.
             m_messengerHub.Subscribe<RequestConfigurationOpenFileDialogMessage>(OpenFileDialogHandler);
             m_messengerHub.Subscribe<RequestConfigurationSaveFileDialogMessage>(SaveFileDialogHandler);
         }
