@@ -91,13 +91,12 @@ namespace EVTADOR.Communications
 		protected int Delay(int milliseconds)
 		{
 			int start = NativeMethods.timeGetTime();
-			// timeGetTime wraps, so near the wrap start plus milliseconds can overflow and end the
-			// wait early.
-			int stop = start + milliseconds;
-			int curr = 0;
+			// timeGetTime wraps, so the wait compares the elapsed difference from start, which
+			// stays correct across the wrap.
+			int curr = start;
 			int counter = 0;
 
-			while (curr < stop)
+			while (unchecked(curr - start) < milliseconds)
 			{
 				// Give up a timeslice every so often.
 				if (counter % 25 == 0)
