@@ -224,7 +224,7 @@ namespace EVTADOR.Communications
                 // Keeps receiving while the status is Unknown, or while nothing beyond the echo
                 // has come back. Otherwise the loop ends with the last stripped reply, which is
                 // empty if no receive succeeded.
-                if ((receivedData.Length == 0 && removeEchoButNoData) || receiveProcessor.ReceiveProcessStatus == ReceiveProcessStatus.Unknown)
+                if ((receivedData.Length == 0 && removeEchoButNoData && receiveProcessor.ReceiveProcessStatus == ReceiveProcessStatus.Success) || receiveProcessor.ReceiveProcessStatus == ReceiveProcessStatus.Unknown)
                 {
                     continue;
                 }
