@@ -127,9 +127,8 @@ namespace EVTADOR.Communications
 
 				if (removeEcho)
 				{
-					// The echo is matched against the unwrapped command, not the wrapped text that
-					// was sent.
-					string strippedString = StripEcho(command, tempString);
+					// The echo is matched against the wrapped text that was sent.
+					string strippedString = StripEcho(wrapped, tempString);
 					// Only the echo has arrived so far, so keep receiving until something follows
 					// it.
 					if (strippedString.Length == 0 && tempString.Length > 0)
@@ -144,7 +143,7 @@ namespace EVTADOR.Communications
 					retString = tempString;
 					break;
 				}
-			} while (retString.Length == 0 && sawEcho);
+			} while (retString.Length == 0 && sawEcho && receiveProcessor.ReceiveProcessStatus == ReceiveProcessStatus.Success);
 
 			// Unwrap returns an empty string if only an echo or a foreign reply arrived.
 			return Unwrap(retString);
