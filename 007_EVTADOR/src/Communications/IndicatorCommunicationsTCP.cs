@@ -206,13 +206,20 @@ namespace EVTADOR.Communications
         }
 
         /// <summary>
-        /// Only a socket that passes the IsOpen probe is shut down and closed.
+        /// Any existing socket is shut down where possible and then closed.
         /// </summary>
         public void Close()
         {
-            if (IsOpen)
+            if (_socket != null)
             {
-                _socket.Shutdown(SocketShutdown.Both);
+                try
+                {
+                    _socket.Shutdown(SocketShutdown.Both);
+                }
+                catch (SocketException)
+                {
+                    // The connection is already gone or was never made; closing still follows.
+                }
                 _socket.Close();
                 _socket = null;
             }
@@ -476,8 +483,8 @@ namespace EVTADOR.Communications
                     break;
                 }
 
-                // Only a reply that was just the echo leads to another receive.
-                if (receivedData.Length == 0 && removeEchoButNoData)
+                // Only a successful reply that was just the echo leads to another receive.
+                if (receivedData.Length == 0 && removeEchoButNoData && receiveProcessor.ReceiveProcessStatus == ReceiveProcessStatus.Success)
                 {
                     continue;
                 }
