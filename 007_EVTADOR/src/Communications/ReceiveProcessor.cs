@@ -21,12 +21,11 @@ namespace EVTADOR.Communications
 		protected int Delay(int milliseconds)
 		{
 			int start = NativeMethods.timeGetTime();
-			// Can overflow when timeGetTime is near its wrap, ending the wait early.
-			int stop = start + milliseconds;
-			int curr = 0;
+			// Can overflow when timeGetTime is near its wrap, so the loop compares elapsed time instead.
+			int curr = start;
 			int counter = 0;
 
-			while (curr < stop)
+			while (unchecked(curr - start) < milliseconds)
 			{
 				// Give up a timeslice every so often.
 				if (counter % 25 == 0)
