@@ -104,7 +104,7 @@ namespace EVTADOR.Communications
 				}
 
 				nowTime = NativeMethods.timeGetTime();
-			} while (nowTime <= (startTime + _responseTimeout.TotalMilliseconds));
+			} while (unchecked(nowTime - startTime) <= _responseTimeout.TotalMilliseconds);
 
 			// Getting here means no terminator was seen before the deadline, but whatever did
 			// arrive is left in inputBuffer.
