@@ -297,9 +297,9 @@ namespace Client.Services.Configuration
 
         public async Task<ConfigurationData> SetZeroRangeAsync(ConfigurationData configurationData)
         {
-            // A null zero range becomes an empty string. With a comma decimal culture 2.5 is sent
-            // as "2,5", which the read side's invariant parse would reject.
-            var zeroRange = configurationData.ZeroRange.ToString();
+            // A null zero range becomes an empty string. The value is formatted with the invariant
+            // culture so it matches the read side's invariant parse.
+            var zeroRange = configurationData.ZeroRange?.ToString(CultureInfo.InvariantCulture) ?? string.Empty;
 
             var response = await GetCommandSetResponseAsync(CommandType.ZeroRange, zeroRange).ConfigureAwait(false);
 
