@@ -186,8 +186,10 @@ namespace ScaleTest
             }
             catch (Exception ex)
             {
+                container.Dispose();
+                throw;
             }
-            // Returned even if registration threw part way, so a partly filled container can be
+            // Reached only when every registration succeeded, so only a fully filled container is
             // handed back.
             return container;
         }
