@@ -107,31 +107,35 @@ namespace ScaleTest.Logging
                     // blocking the caller.
                     if (mutex.WaitOne(750))
                     {
-                        using (StreamWriter file = new StreamWriter(filename, true))
+                        try
                         {
-                            // write something like "01/01/2012 10:00:30 - log text" and then terminate with a line containing a single 0x200B
-                            // unicode Zero Width Space
-                            // this is a marker that means that this is the end of the most recent test
-                            // this marker can occur multiple times in the file
-                            string prepend = DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss tt") + ": ";
-                            file.WriteLine(prepend + message);
-                            file.WriteLine(END_OF_TEST_MARKER);
-                        }
-
-                        // check size
-                        if (RestrictLogSize)
-                        {
-                            if (IsFileTooLarge())
+                            using (StreamWriter file = new StreamWriter(filename, true))
                             {
-                                // Trimming happens while the mutex is held, so no other writer
-                                // sees a half-rewritten file.
-                                TrimFile();
+                                // write something like "01/01/2012 10:00:30 - log text" and then terminate with a line containing a single 0x200B
+                                // unicode Zero Width Space
+                                // this is a marker that means that this is the end of the most recent test
+                                // this marker can occur multiple times in the file
+                                string prepend = DateTime.Now.ToString("MM/dd/yyyy hh:mm:ss tt") + ": ";
+                                file.WriteLine(prepend + message);
+                                file.WriteLine(END_OF_TEST_MARKER);
+                            }
+
+                            // check size
+                            if (RestrictLogSize)
+                            {
+                                if (IsFileTooLarge())
+                                {
+                                    // Trimming happens while the mutex is held, so no other writer
+                                    // sees a half-rewritten file.
+                                    TrimFile();
+                                }
                             }
                         }
-
-                        // Reached only on success; if an exception occurs above, the catch skips
-                        // this release.
-                        mutex.ReleaseMutex();
+                        finally
+                        {
+                            // Runs whether or not an exception occurs above.
+                            mutex.ReleaseMutex();
+                        }
                     }
                 }
             }
