@@ -103,7 +103,7 @@ namespace Core.Communications
 				// Polls about every millisecond until the timeout; the timeout counts from the
 				// call, not from the last data.
 				Thread.Sleep(1);
-			} while (NativeMethods.timeGetTime() <= startTime + _responseTimeout.TotalMilliseconds);
+			} while (unchecked(NativeMethods.timeGetTime() - startTime) <= _responseTimeout.TotalMilliseconds);
 
 			// Reached only when no terminator was found before the deadline; data already appended
 			// stays in inputBuffer.

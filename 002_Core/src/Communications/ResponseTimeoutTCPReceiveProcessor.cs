@@ -109,7 +109,7 @@ namespace Core.Communications
 					Array.Clear(temporaryBuffer, 0, temporaryBuffer.Length); //clear temorary buffer
 				}
 
-			} while (NativeMethods.timeGetTime() <= startTime + _responseTimeout.TotalMilliseconds);
+			} while (unchecked(NativeMethods.timeGetTime() - startTime) <= _responseTimeout.TotalMilliseconds);
 
 			// Only reached if no terminator arrived before responseTimeout measured from the start
 			// of the call.
