@@ -1,5 +1,5 @@
 // Stand-in for ESA's FlashMagic library (ESA.FlashMagic.ARM / ESA.FlashMagic.Common), which is not served
-// on NuGet, for the members that 006_iQube2FirmwareUpdate calls. The flash device cannot be had here: Connect
+// on NuGet, for the members that iQube2FirmwareUpdate calls. The flash device cannot be had here: Connect
 // opens the serial port it is given (System.IO.Ports) and the device's flash is kept in memory. Erase, Program2
 // and Verify really read the Intel HEX file given to them, check each record's checksum, write and compare that
 // memory, and report progress block by block through the callback. Failures are thrown, as the callers expect.
