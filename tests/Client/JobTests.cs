@@ -24,7 +24,7 @@ using Xunit;
 namespace Tests.Client
 {
     /// <summary>
-    /// The client's jobs C2 to C17 through the parts its real container builds, against the service
+    /// The client's jobs through the parts its real container builds, against the service
     /// stand-in. View models are driven through their own commands and methods where these run
     /// without WPF; otherwise through the engine or API client underneath them.
     /// </summary>
@@ -43,7 +43,7 @@ namespace Tests.Client
         private T Get<T>() => m_client.Locator.GetInstance<T>();
 
         [Fact]
-        public void C1_Flyouts_OpenOnTheIndicatorViewModelTheWindowShows()
+        public void Flyouts_OpenOnTheIndicatorViewModelTheWindowShows()
         {
             var created = (IndicatorViewModel) Get<IIndicatorViewModel>();
             var shown = (IndicatorViewModel) Get<IIndicatorViewModel>();
@@ -56,7 +56,7 @@ namespace Tests.Client
         }
 
         [Fact]
-        public void C2_LiveWeightAndStatus_ReachTheObserver()
+        public void LiveWeightAndStatus_ReachTheObserver()
         {
             Indicator.Load += 1234.5;
             var expected = Indicator.GetSnapshot().LiveWeightString;
@@ -68,7 +68,7 @@ namespace Tests.Client
         }
 
         [Fact]
-        public void C3_C4_MainAndMiniIndicator_ZeroAndInMotionClear_SendTheirCommands()
+        public void MainAndMiniIndicator_ZeroAndInMotionClear_SendTheirCommands()
         {
             var main = (IndicatorViewModel) Get<IIndicatorViewModel>();
             var mini = (MiniIndicatorViewModel) Get<IMiniIndicatorViewModel>();
@@ -85,7 +85,7 @@ namespace Tests.Client
         }
 
         [Fact]
-        public void C5_Print_PrintsATicket_AndReportsTheServiceRefusal()
+        public void Print_PrintsATicket_AndReportsTheServiceRefusal()
         {
             var main = (IndicatorViewModel) Get<IIndicatorViewModel>();
             var printed = m_client.Host.PrintedTickets.Count;
@@ -102,7 +102,7 @@ namespace Tests.Client
         }
 
         [Fact]
-        public void C6_TwoPointCalibration_RunsToItsEnd()
+        public void TwoPointCalibration_RunsToItsEnd()
         {
             var calibration = (CalibrationViewModel) Get<ICalibrationViewModel>();
             ClientFixture.Until(() => Get<ICalibrationEngine>().GetDeviceType() == DeviceType.GrayJBox);
@@ -123,7 +123,7 @@ namespace Tests.Client
         }
 
         [Fact]
-        public void C6_LinearPointCalibration_RunsToItsEnd()
+        public void LinearPointCalibration_RunsToItsEnd()
         {
             var calibration = (CalibrationViewModel) Get<ICalibrationViewModel>();
             calibration.LinearPointSelectCommand.Execute(null);
@@ -141,7 +141,7 @@ namespace Tests.Client
         }
 
         [Fact]
-        public void C6_ReZeroCalibration_RunsToItsEnd()
+        public void ReZeroCalibration_RunsToItsEnd()
         {
             var calibration = (CalibrationViewModel) Get<ICalibrationViewModel>();
             Indicator.Load += 7;
@@ -153,7 +153,7 @@ namespace Tests.Client
         }
 
         [Fact]
-        public void C7_Diagnostics_ReadTheValues_AndClearTheFlags()
+        public void Diagnostics_ReadTheValues_AndClearTheFlags()
         {
             var engine = Get<IDiagnosticEngine>();
             Indicator.Values["DIA.OVERLOAD"] = "1";
@@ -167,7 +167,7 @@ namespace Tests.Client
         }
 
         [Fact]
-        public void C8_SaveAndRestore_DownloadsToFiles_UploadsACalFile_AndResetsTheScale()
+        public void SaveAndRestore_DownloadsToFiles_UploadsACalFile_AndResetsTheScale()
         {
             var viewModel = Get<SaveAndRestoreViewModel>();
             var engine = Get<IConfigurationEngine>();
@@ -193,7 +193,7 @@ namespace Tests.Client
         }
 
         [Fact]
-        public void C9_ScaleCommunications_AreRead_SavedAndConnected()
+        public void ScaleCommunications_AreRead_SavedAndConnected()
         {
             var settingsClient = Get<IScaleCommunicationsSettingsApiClient>();
             var settings = settingsClient.GetAsync().GetAwaiter().GetResult();
@@ -216,7 +216,7 @@ namespace Tests.Client
         }
 
         [Fact]
-        public void C10_C12_PrinterSettingsAndUserMode_AreListedSavedAndSet()
+        public void PrinterSettingsAndUserMode_AreListedSavedAndSet()
         {
             var serviceSettings = Get<IServiceSettings>();
             var clientSettings = Get<IClientSettings>();
@@ -238,7 +238,7 @@ namespace Tests.Client
         }
 
         [Fact]
-        public void C11_MiniIndicatorSettings_AreSavedToTheJsonFile()
+        public void MiniIndicatorSettings_AreSavedToTheJsonFile()
         {
             var viewModel = (MiniIndicatorSettingsViewModel) Get<IMiniIndicatorSettingsViewModel>();
             Assert.Equal("", viewModel.RefreshMiniIndicatorFunc());
@@ -254,7 +254,7 @@ namespace Tests.Client
         }
 
         [Fact]
-        public void C13_JBoxType_PassCalcIsOfferedOnlyForALockedGrayJBox_AndTheDeviceJudgesThePassword()
+        public void JBoxType_PassCalcIsOfferedOnlyForALockedGrayJBox_AndTheDeviceJudgesThePassword()
         {
             var viewModel = (JBoxTypeViewModel) Get<IJBoxTypeViewModel>();
             viewModel.Password = "999";
@@ -272,7 +272,7 @@ namespace Tests.Client
         }
 
         [Fact]
-        public void C14_Terminal_SendsARawCommand_AndRefusesToStartStreaming()
+        public void Terminal_SendsARawCommand_AndRefusesToStartStreaming()
         {
             var viewModel = Get<TerminalViewModel>();
             viewModel.SendData = " SX ";
@@ -286,7 +286,7 @@ namespace Tests.Client
         }
 
         [Fact]
-        public void C15_ScaleSettings_AreDownloadedAndUploaded_AndARangeErrorIsReported()
+        public void ScaleSettings_AreDownloadedAndUploaded_AndARangeErrorIsReported()
         {
             var viewModel = Get<ScaleSettingsViewModel>();
             viewModel.DownloadTestableAsync(() => false, x => { }, x => { }).GetAwaiter().GetResult();
@@ -307,7 +307,7 @@ namespace Tests.Client
         }
 
         [Fact]
-        public void C17_WeighmentLog_IsWrittenToTheHourFile()
+        public void WeighmentLog_IsWrittenToTheHourFile()
         {
             var file = Path.GetFullPath(Path.Combine(@"c:\VIRTUi3_Data_Logs", $"Weighment_Log_{DateTime.Now:yyyy_MMM_dd_HH}.txt"));
             Indicator.Load += 300;

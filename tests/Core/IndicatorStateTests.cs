@@ -22,7 +22,7 @@ namespace Tests.Core
             Assert.True(condition());
         }
 
-        // L6: the first valid snapshot fixes forklift mode and device type; the engine adds capacity,
+        // The first valid snapshot fixes forklift mode and device type; the engine adds capacity,
         // mode, type and lock state to the view data; an invalid snapshot makes the refresh
         // detector clear the caches.
         [Fact]
@@ -102,7 +102,7 @@ namespace Tests.Core
             }
         }
 
-        // L7: a print request goes through the queue and presses the indicator's print key once.
+        // A print request goes through the queue and presses the indicator's print key once.
         [Fact]
         public void PrintService_PrintsThroughTheQueue()
         {

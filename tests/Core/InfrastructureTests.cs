@@ -9,7 +9,7 @@ namespace Tests.Core
 {
     public class InfrastructureTests
     {
-        // L9: the repeater runs its action until stopped, however often it was started; it cannot
+        // The repeater runs its action until stopped, however often it was started; it cannot
         // start without one, nor be initialized while it runs.
         [Fact]
         public void ActionRepeater_RepeatsUntilStopped()
@@ -32,7 +32,7 @@ namespace Tests.Core
             Assert.Equal(stopped, Volatile.Read(ref count));
         }
 
-        // L9: each observer keeps only the newest values up to its capacity; a disposed observer
+        // Each observer keeps only the newest values up to its capacity; a disposed observer
         // is dropped by the observable.
         [Fact]
         public void Observable_NotifiesLiveObserversWithNewestValues()

@@ -21,7 +21,7 @@ namespace Tests.Core
             Assert.Equal(ScaleErrorStatus.Unparsable, evaluator.ParseEnum("?", ScaleErrorStatus.Unparsable));
         }
 
-        // L4: each of the three frame formats is read by exactly one of the parsers.
+        // Each of the three frame formats is read by exactly one of the parsers.
         [Theory]
         [InlineData(" G   250.0 lb     M      28     -14              123456 1A2B ", CaptureMode.LiveWeight)]
         [InlineData("G|  250.0 lb| | | |M|  2.0| -1.0|G|  250.0 lb|C|123456|X|1A2B", CaptureMode.InMotionWeight)]

@@ -16,7 +16,7 @@ namespace Tests.Core
     [Collection("Indicator")]
     public class PipelineTests
     {
-        // L1: the link is built from the saved settings and reads and sets values on the device.
+        // The link is built from the saved settings and reads and sets values on the device.
         [Fact]
         public void TcpLink_FromSavedSettings_ReadsAndSetsValues()
         {
@@ -38,7 +38,7 @@ namespace Tests.Core
             }
         }
 
-        // L2: a get returns the device's value, a set returns OK.
+        // A get returns the device's value, a set returns OK.
         [Fact]
         public async Task Dispatcher_GetsAndSetsThroughEndpointDriverAndEvaluator()
         {
@@ -136,7 +136,7 @@ namespace Tests.Core
             }
         }
 
-        // L3: EDP text commands through the parser, the driver and the dispatcher.
+        // EDP text commands through the parser, the driver and the dispatcher.
         [Fact]
         public async Task EdpCommandService_ReadsSetsAndRefuses()
         {

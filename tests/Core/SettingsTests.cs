@@ -11,7 +11,7 @@ namespace Tests.Core
     {
         private static string TempFolder() => Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
 
-        // L8: a saved setting is read back; a main file changed behind the checksum's back, no
+        // A saved setting is read back; a main file changed behind the checksum's back, no
         // longer readable, or held open elsewhere, gives way to the backup.
         [Fact]
         public void XmlSettings_SavesAndRecoversFromBackup()
@@ -40,7 +40,7 @@ namespace Tests.Core
             Assert.Equal(before, File.ReadAllText(file));
         }
 
-        // L8: a missing JSON file is created with the default; a written value is read back; an
+        // A missing JSON file is created with the default; a written value is read back; an
         // unreadable file gives the default and the error.
         [Fact]
         public void JsonFilePersistence_WritesReadsAndFallsBack()

@@ -37,7 +37,7 @@ namespace Tests.Core
         private static CommandRequest StreamFrameRequest() =>
             new CommandRequest {CommandType = CommandType.StreamFrame, CommandRequestType = CommandRequestType.GetTerminatedCommand};
 
-        // L5: started by its message, the engine polls the device's frames, parses them with the
+        // Started by its message, the engine polls the device's frames, parses them with the
         // parser of the device's forklift mode, notifies observers and publishes the snapshot.
         [Fact]
         public void StreamFrameEngine_TurnsDeviceFramesIntoSnapshots()
@@ -63,7 +63,7 @@ namespace Tests.Core
             }
         }
 
-        // L5: the poller's frames feed the multi-format engine and, through the interceptor, any
+        // The poller's frames feed the multi-format engine and, through the interceptor, any
         // stream-frame request; other requests still go to the device.
         [Fact]
         public async Task DataPoller_FeedsMultiFormatEngineAndInterceptor()
@@ -112,7 +112,7 @@ namespace Tests.Core
             }
         }
 
-        // L5: after five invalid snapshots in a row the indicator is told to stop its command mode.
+        // After five invalid snapshots in a row the indicator is told to stop its command mode.
         [Fact]
         public void StreamingDetector_SendsStopStreamingAfterFiveInvalidSnapshots()
         {
@@ -132,7 +132,7 @@ namespace Tests.Core
             }
         }
 
-        // L5: valid snapshots' raw frames go out to the clients of the server the caller hands in.
+        // Valid snapshots' raw frames go out to the clients of the server the caller hands in.
         [Fact]
         public void StreamFrameServer_BroadcastsValidFrames()
         {

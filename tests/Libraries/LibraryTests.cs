@@ -17,7 +17,7 @@ namespace Tests.Libraries
 {
     public class LibraryTests
     {
-        // L10: the adapter writes through log4net at the level asked, with the exception.
+        // The adapter writes through log4net at the level asked, with the exception.
         [Fact]
         public void Log4NetAdapter_LogsThroughLog4Net()
         {
@@ -34,7 +34,7 @@ namespace Tests.Libraries
             Assert.IsType<InvalidOperationException>(events[0].ExceptionObject);
         }
 
-        // L11: the factories resolve the class the caller registered, with the arguments they pass.
+        // The factories resolve the class the caller registered, with the arguments they pass.
         [Fact]
         public void AutofacFactories_ResolveRegisteredClassesWithTheirArguments()
         {

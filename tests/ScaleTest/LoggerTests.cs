@@ -11,7 +11,7 @@ namespace Tests.ScaleTest
         private const string END_OF_TEST_MARKER = "\u200B";
 
         [Fact]
-        public void T6_EachResultIsAppendedToTheLog_AndReadBackWhole()
+        public void EachResultIsAppendedToTheLog_AndReadBackWhole()
         {
             File.Delete(Logger.GetLogFilename(MODULE));
             using (var logger = new Logger(MODULE))

@@ -76,7 +76,7 @@ namespace Tests.ScaleTest
             new TestCLSHealth(preTest.Indicator, preTest.Diagnostic, live.Indicator, live.Snapshot, live.Diagnostic, target);
 
         [Fact]
-        public async Task T1_TheContainerBuildsWhatMainWindowTakes_AndReadsTheUserMode()
+        public async Task TheContainerBuildsWhatMainWindowTakes_AndReadsTheUserMode()
         {
             var modeRequester = m_service.Locator.GetInstance<IModeRequester>();
 
@@ -87,7 +87,7 @@ namespace Tests.ScaleTest
         }
 
         [Fact]
-        public async Task T2_SingleWeightTest_PassesAKnownWeightWithinFivePercent()
+        public async Task SingleWeightTest_PassesAKnownWeightWithinFivePercent()
         {
             var preTest = await ReadAsync();
             Place(1010, "1.700", "1.650");
@@ -100,7 +100,7 @@ namespace Tests.ScaleTest
         }
 
         [Fact]
-        public async Task T3_CornerWeightTest_JudgesCornersAToDTogether()
+        public async Task CornerWeightTest_JudgesCornersAToDTogether()
         {
             var preTest = await ReadAsync();
             CLSHealthResult.CornerWeightsTested = 0;
@@ -118,7 +118,7 @@ namespace Tests.ScaleTest
         }
 
         [Fact]
-        public async Task T4_AngleTest_WarnsOnARollPastTheWarningLimit()
+        public async Task AngleTest_WarnsOnARollPastTheWarningLimit()
         {
             var preTest = await ReadAsync();
             m_service.Host.Indicator.Pitch = 1;
@@ -133,7 +133,7 @@ namespace Tests.ScaleTest
         }
 
         [Fact]
-        public async Task T5_HealthTest_PassesAHealthyScale_AndFailsOnARaisedDiagnosticFlag()
+        public async Task HealthTest_PassesAHealthyScale_AndFailsOnARaisedDiagnosticFlag()
         {
             var preTest = await ReadAsync();
 
