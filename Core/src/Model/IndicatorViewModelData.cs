@@ -1,3 +1,4 @@
+using Core.Common;
 using Core.Enums;
 using Core.Model;
 using Core.Parsers.TokenHandlers;
@@ -101,8 +102,8 @@ namespace Core.Model
             // An Unparsable status is shown with the certificate number, the same as Ntep; every
             // other status reads "Not Legal For Trade".
             return ntepStatus.Equals(NtepStatus.Ntep) || ntepStatus.Equals(NtepStatus.Unparsable)
-                                                    ? NTEP_CERT_PREPEND + "04-058"
-                                                    : NTEP_CERT_PREPEND + "Not Legal For Trade";
+                                                    ? NTEP_CERT_PREPEND + Constants.NTEP_CERT_VALIDATED
+                                                    : NTEP_CERT_PREPEND + Constants.NTEP_CERT_INVALIDATED;
         }
 
         private static string GetUnitsAbbreviations(Units units)
