@@ -88,7 +88,7 @@ namespace EVTADOR.Communications
 						}
 					}
 				}
-			} while (unchecked((uint)(NativeMethods.timeGetTime() - start)) <= _responseTimeout.TotalMilliseconds);
+			} while (unchecked(NativeMethods.timeGetTime() - start) <= _responseTimeout.TotalMilliseconds);
 
 			// Reached only when no terminator appeared in time; the received data stays in
 			// inputBuffer.
