@@ -28,7 +28,6 @@ namespace Core.Common
 
         public void OnNext(T value)
         {
-            // May block when the collection is full, which also blocks the observable's Notify.
             if (m_isCompleted)
             {
                 return;
@@ -36,6 +35,7 @@ namespace Core.Common
 
             try
             {
+                // May block when the collection is full, which also blocks the observable's Notify.
                 m_blockingCollectionAdapter.Add(value);
             }
             catch (InvalidOperationException) when (m_isCompleted)
