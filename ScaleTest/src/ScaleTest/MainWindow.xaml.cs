@@ -452,7 +452,7 @@ namespace ScaleTest
 
       // An indicator display of "Invalid" (any case) replaces the instruction with a warning, but
       // the test stays runnable.
-      this.AngleStatusTextBlock.Text = string.Equals(this.m_preTestIndicatorData.WeightDisplayString, "Invalid", StringComparison.OrdinalIgnoreCase) ? "The weight is Invalid." : INSTRUCTION_ANGLE;
+      this.AngleStatusTextBlock.Text = string.Equals(this.m_preTestIndicatorData?.WeightDisplayString, "Invalid", StringComparison.OrdinalIgnoreCase) ? "The weight is Invalid." : INSTRUCTION_ANGLE;
     }
 
     private async void ConfirmCornerWeightButton_Click(object sender, RoutedEventArgs e)
@@ -490,7 +490,7 @@ namespace ScaleTest
 
       // The corner instruction is repeated after the invalid warning so the technician still knows
       // where to place the weight.
-      this.CornerWeightStatusTextBlock.Text = string.Equals(this.m_preTestIndicatorData.WeightDisplayString, "Invalid", StringComparison.OrdinalIgnoreCase) ? "The weight is Invalid.\r\nPlease add the known weight to the Back Right Fork." : INSTRUCTION_CORNER_WEIGHT;
+      this.CornerWeightStatusTextBlock.Text = string.Equals(this.m_preTestIndicatorData?.WeightDisplayString, "Invalid", StringComparison.OrdinalIgnoreCase) ? "The weight is Invalid.\r\nPlease add the known weight to the Back Right Fork." : INSTRUCTION_CORNER_WEIGHT;
     }
 
     private async void ConfirmScaleStatusButton_Click(object sender, RoutedEventArgs e)
@@ -515,7 +515,7 @@ namespace ScaleTest
         Trace.WriteLine(ex);
       }
 
-      this.ScaleStatusTextBlock.Text = string.Equals(this.m_preTestIndicatorData.WeightDisplayString, "Invalid", StringComparison.OrdinalIgnoreCase) ? "The weight is Invalid." : INSTRUCTION_SCALE_STATUS;
+      this.ScaleStatusTextBlock.Text = string.Equals(this.m_preTestIndicatorData?.WeightDisplayString, "Invalid", StringComparison.OrdinalIgnoreCase) ? "The weight is Invalid." : INSTRUCTION_SCALE_STATUS;
     }
 
     private async void ConfirmSingleWeightButton_Click(object sender, RoutedEventArgs e)
@@ -547,7 +547,7 @@ namespace ScaleTest
       }
 
       // The instruction is repeated after the invalid warning, as in the corner flow.
-      if (string.Equals(this.m_preTestIndicatorData.WeightDisplayString, "Invalid", StringComparison.OrdinalIgnoreCase))
+      if (string.Equals(this.m_preTestIndicatorData?.WeightDisplayString, "Invalid", StringComparison.OrdinalIgnoreCase))
       {
         this.SingleWeightStatusTextBlock.Text = "The weight is Invalid.\r\nPlease add the known weight using both forks.";
       }
