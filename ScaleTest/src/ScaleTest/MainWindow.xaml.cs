@@ -59,6 +59,7 @@ namespace ScaleTest
     private readonly Logger m_logger = new Logger("ScaleTest");
     private readonly IDiagnosticEngine m_diagnosticEngine;
     private readonly IModeRequester m_modeRequester;
+    private Mutex m_singleInstanceMutex;
 
     /// <summary>
     /// Pre-test readings are captured by the Confirm handlers and reused by every Run Test press
@@ -1193,8 +1194,8 @@ namespace ScaleTest
       bool createdNew;
 
       // The named mutex is requested as initially owned. createdNew is false when another process
-      // already created it.
-      _ = new Mutex(true, appName, out createdNew);
+      // already created it. The field keeps it from being collected, and so released, while the app runs.
+      this.m_singleInstanceMutex = new Mutex(true, appName, out createdNew);
 
       if (!createdNew)
       {
